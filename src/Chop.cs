@@ -1,0 +1,15 @@
+using UnityEngine;
+using System.Collections;
+
+public class Chop : MonoBehaviour {
+	/// <summary>
+	/// Each activation restarts the 0.5 s timer that deactivates the object.
+	/// </summary>
+	void OnEnable() {
+		StartCoroutine (Dable ());
+	}
+	IEnumerator Dable() {
+		yield return new WaitForSeconds (0.5f);
+		gameObject.SetActive (false);
+	}
+}
