@@ -179,6 +179,7 @@ bool sleep_routine_enabled = true;
 
 		shake_cam_setting = PlayerPrefs.GetFloat("screen_shake", 1);
 		chromatic_setting = PlayerPrefs.GetFloat("chromatic", 1);
+		vibrate_setting = PlayerPrefs.GetFloat("force_feedback", 1);
 
 
 
@@ -1663,7 +1664,7 @@ bool sleep_routine_enabled = true;
 	public void Vibr8d(float t, float x, float pow2) {
 		if (gamepad_connected) {
 
-			float pow = pow2*shake_cam_setting;
+			float pow = pow2*vibrate_setting;
 				
 				
 				vibrate = t;
@@ -1683,7 +1684,7 @@ bool sleep_routine_enabled = true;
 	public void Vibr8(float t, float pow2) {
 		if (gamepad_connected) {
 
-			float pow = pow2*shake_cam_setting;
+			float pow = pow2*vibrate_setting;
 			
 			
 			vibrate = t;
