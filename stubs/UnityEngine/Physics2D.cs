@@ -98,13 +98,24 @@ namespace UnityEngine
 		static HashSet<(Collider2D, Collider2D)> pairs = new HashSet<(Collider2D, Collider2D)>(), lastPairs = new HashSet<(Collider2D, Collider2D)>();
 		static List<(Collider2D, Collider2D)> pairList = new List<(Collider2D, Collider2D)>(), lastPairList = new List<(Collider2D, Collider2D)>();
 
+		static readonly bool[,] ignored = new bool[32, 32];	// the project's layer collision matrix
+
 		internal static void Add(Collider2D c) { c.id = ++nextId; colliders.Add(c); loose.Add(c); }
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			ignored[layer1, layer2] = ignore;
+			ignored[layer2, layer1] = ignore;
+		}
+
+		static bool Ignores(Collider2D a, Collider2D b) { return ignored[a.gameObject.layer, b.gameObject.layer]; }
 
 		internal static void Clear()
 		{
 			colliders.Clear(); bodies.Clear(); grid.Clear(); dynGrid.Clear(); statics.Clear(); big.Clear(); dynBig.Clear(); loose.Clear();
 			dyn.Clear(); dynSolid.Clear(); pairs.Clear(); lastPairs.Clear(); pairList.Clear(); lastPairList.Clear();
 			nextId = 0;
+			Array.Clear(ignored);
 		}
 
 		// Nearest hit among enabled colliders of active objects in layerMask (triggers too); a ray starting inside hits at 0.
@@ -251,7 +262,7 @@ namespace UnityEngine
 				foreach (Collider2D b in dynSolid) if ((object)b.rb != a.rb) near.Add(b);
 				foreach (Collider2D b in near)
 				{
-					if (b.isTrigger || !Overlap(a, b)) continue;
+					if (b.isTrigger || Ignores(a, b) || !Overlap(a, b)) continue;
 					if (was == null) before.Add((a, b));
 					else if (!was.Contains((a, b))) return true;
 				}
@@ -275,7 +286,7 @@ namespace UnityEngine
 				near.AddRange(dynBig);
 				foreach (Collider2D b in near)
 				{
-					if ((object)b.rb == a.rb || !(a.isTrigger || b.isTrigger) || !Overlap(a, b)) continue;
+					if ((object)b.rb == a.rb || !(a.isTrigger || b.isTrigger) || Ignores(a, b) || !Overlap(a, b)) continue;
 					var p = a.id < b.id ? (a, b) : (b, a);
 					if (pairs.Add(p)) pairList.Add(p);
 				}
