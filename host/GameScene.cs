@@ -100,6 +100,7 @@ public static class GameScene {
 		});
 		mc.projectile_pool_parent = Pool("Enemy Projectiles", Projectiles, delegate(GameObject g) {
 			g.name = "Enemy Projectile";
+			g.layer = Layers.Item;
 			EnemyProjectile e = g.AddComponent<EnemyProjectile>();
 			e.sr = g.AddComponent<SpriteRenderer>();
 			e.rig_2d = g.AddComponent<Rigidbody2D>();
@@ -112,6 +113,7 @@ public static class GameScene {
 		});
 		mc.stalag_pool_parent = Pool("Falling Stalags", Stalags, delegate(GameObject g) {
 			g.name = "Falling Stalag";
+			g.layer = Layers.Item;
 			FallingStalag s = g.AddComponent<FallingStalag>();
 			Circle(g, 0.7f);
 			s.explode_source = g.AddComponent<AudioSource>();
@@ -134,6 +136,7 @@ public static class GameScene {
 		// They sit at the scene root so flying bullets don't move with the player.
 		p.blaster_bullet_pool = Pool("Blaster Bullets", BlasterBullets, delegate(GameObject g) {
 			g.name = "Blaster Bullet";
+			g.layer = Layers.Bullet;
 			LaserBullet b = g.AddComponent<LaserBullet>();
 			g.AddComponent<Bullet>();
 			b.rig_2d = g.AddComponent<Rigidbody2D>();
@@ -147,6 +150,7 @@ public static class GameScene {
 		});
 		p.launcher_bullet_pool = Pool("Launcher Bullets", LauncherBullets, delegate(GameObject g) {
 			g.name = "Launcher Bullet";
+			g.layer = Layers.Bullet;
 			LauncherBullet b = g.AddComponent<LauncherBullet>();
 			g.AddComponent<Bullet>();
 			b.rigidbody_2d = g.AddComponent<Rigidbody2D>();
@@ -164,6 +168,7 @@ public static class GameScene {
 			b.anim_sprites3 = Art.Blanks("splosion3", SplosionFrames);
 			// The blast area: its own body, so its overlaps are its own and not the rocket's.
 			GameObject splosion = Child(g, "Splosion", Vector3.zero);
+			splosion.layer = Layers.Weapon;
 			splosion.AddComponent<Rigidbody2D>();
 			b.trigger_2d = Circle(splosion, 1.5f);
 			b.splode_script = splosion.AddComponent<LauncherSplosion>();
@@ -176,6 +181,7 @@ public static class GameScene {
 		});
 		p.soloshot_bullet_pool = Pool("Soloshot Bullets", SoloshotBullets, delegate(GameObject g) {
 			g.name = "Soloshot Bullet";
+			g.layer = Layers.Bullet;
 			SoloshotBullet b = g.AddComponent<SoloshotBullet>();
 			g.AddComponent<Bullet>();
 			b.rig_2d = g.AddComponent<Rigidbody2D>();
@@ -185,11 +191,6 @@ public static class GameScene {
 			b.hit_source = g.AddComponent<AudioSource>();
 			g.AddComponent<SoundVolume>();
 		});
-
-		// The player's shots share the Player layer with him, his hitbox and his weapon areas.
-		SetLayer(p.blaster_bullet_pool, Layers.Player);
-		SetLayer(p.launcher_bullet_pool, Layers.Player);
-		SetLayer(p.soloshot_bullet_pool, Layers.Player);
 
 		foreach (GameObject r in roots)
 			Art.Fill(r);
@@ -209,6 +210,8 @@ public static class GameScene {
 		Box(pl, new Vector2(0.6f, 0.4f), new Vector2(0f, -0.3f), false);
 		Player p = pl.AddComponent<Player>();
 		p.block_layer = 1 << Layers.Block;
+		// Player.RecoverFall frees the weapon together with the movement.
+		p.lock_weapon = true;
 		p.weapon_local_pos = Vector3.zero;
 
 		GameObject smithy = Child(pl, "Smithy", Vector3.zero);
@@ -343,6 +346,9 @@ public static class GameScene {
 		p.pulse_beam_rotate_script = prc.pr;
 
 		SetLayer(pl, Layers.Player);
+		hitbox.layer = Layers.PlayerHitbox;
+		fg_area.layer = Layers.Weapon;
+		pr_area.layer = Layers.Weapon;
 		return p;
 	}
 

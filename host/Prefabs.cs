@@ -128,6 +128,7 @@ public static class Prefabs {
 
 	static GameObject Liquid(string tag) {
 		GameObject go = Tagged(tag, tag);
+		go.layer = Layers.Item;
 		go.AddComponent<SpriteRenderer>();
 		Box(go, 1.5f, 1.5f, true);
 		return go;
@@ -139,12 +140,14 @@ public static class Prefabs {
 	// and the weapon table whose own trigger opens the shop.
 	static GameObject Merchant() {
 		GameObject go = Tagged("Merchant", "Merchant");
+		go.layer = Layers.Item;
 		Box(go, 4f, 3f, true);
 		GameObject body = Child(go, "Merchant Sprite", 0f, 0f);
 		Anim(body, 4, 0.2f);
 		Prompt(go, "E Button");
 
 		GameObject table = Child(go, "Weapon Table", -0.9f, -0.9f);
+		table.layer = Layers.Table;
 		table.AddComponent<SpriteRenderer>();
 		Box(table, 2f, 1.2f, true);
 		GameObject btn = Child(table, "Table Button", 0f, 0.9f);
@@ -173,6 +176,7 @@ public static class Prefabs {
 	// HP pack: the player lights the sprite of its first SimpleAnimation child, the prompt.
 	static GameObject HPPack() {
 		GameObject go = Tagged("HP Pack", "HP Pack");
+		go.layer = Layers.Item;
 		go.AddComponent<SpriteRenderer>();
 		Box(go, 0.8f, 0.8f, true);
 		Prompt(go, "HP Prompt");
@@ -182,6 +186,7 @@ public static class Prefabs {
 	// Ammo pack: the player lights its third SpriteRenderer (pack, shadow, prompt).
 	static GameObject Ammo(string colour) {
 		GameObject go = Tagged("Ammo " + colour, "Ammo " + colour);
+		go.layer = Layers.Item;
 		go.AddComponent<SpriteRenderer>();
 		Box(go, 0.8f, 0.8f, true);
 		Child(go, "Shadow", 0f, -0.2f).AddComponent<SpriteRenderer>();
@@ -191,6 +196,7 @@ public static class Prefabs {
 
 	static GameObject Core(string colour) {
 		GameObject go = Tagged("Core " + colour, "Core " + colour);
+		go.layer = Layers.Item;
 		Anim(go, 4, 0.15f);
 		Circle(go, 0.4f, true);
 		return go;
@@ -234,7 +240,7 @@ public static class Prefabs {
 
 		GameObject feet = Child(p.root, name + " Feet", 0f, -0.25f);
 		feet.tag = "Enemy Feet";
-		feet.layer = Layers.Enemy;
+		feet.layer = Layers.EnemyFeet;
 		p.feet = feet.transform;
 		p.feet_coll = Circle(feet, 0.25f, true);
 		p.melt = feet.AddComponent<MeltOnLava>();
@@ -388,6 +394,7 @@ public static class Prefabs {
 	// ("Mole Hand") two levels down, their shadows marking where they land, and effects switched on later.
 	static GameObject Mole() {
 		GameObject go = new GameObject("Mole");
+		go.layer = Layers.Item;
 		Mole m = go.AddComponent<global::Mole>();
 		Circle(go, 2.5f, true);
 		m.spawn_source = go.AddComponent<AudioSource>();
@@ -398,6 +405,7 @@ public static class Prefabs {
 
 		m.body = Child(go, "Mole Body", 0f, 0f);
 		m.body.tag = "Mole";
+		m.body.layer = Layers.Enemy;
 		Box(m.body, 1.6f, 1.4f, true);
 		m.simple_anim = Anim(m.body, 4, 0.15f);
 
@@ -408,6 +416,7 @@ public static class Prefabs {
 		m.right_hand = Child(hands, "Right Hand", 1.5f, -1f);
 		foreach (GameObject h in new GameObject[] { m.left_hand, m.right_hand }) {
 			h.tag = "Mole Hand";
+			h.layer = Layers.Enemy;
 			Box(h, 0.8f, 0.8f, true);
 		}
 		foreach (GameObject s in new GameObject[] { m.left_hand_shadow, m.right_hand_shadow, m.left_hand, m.right_hand })

@@ -28,6 +28,7 @@ public static class Program {
 
 	public static void Setup(string prefs_path, int seed) {
 		Engine.Reset();
+		Layers.Setup();
 		if (prefs_path != null) PlayerPrefs.path = prefs_path;
 		UnityEngine.Random.InitState(seed);
 		pending.Clear();

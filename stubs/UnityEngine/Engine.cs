@@ -84,6 +84,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Unload(false);
+			Physics2D.ClearMatrix();
 			scenes.Clear(); resources.Clear(); built.Clear(); errors.Clear();
 			building = 0;
 			quit = false; scene = null; onSceneLoaded = null;

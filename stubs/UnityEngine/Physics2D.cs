@@ -108,6 +108,9 @@ namespace UnityEngine
 			ignored[layer2, layer1] = ignore;
 		}
 
+		// The matrix is the project's setting: it outlives scene switches and goes only with Engine.Reset.
+		internal static void ClearMatrix() { Array.Clear(ignored); }
+
 		static bool Ignores(Collider2D a, Collider2D b) { return ignored[a.gameObject.layer, b.gameObject.layer]; }
 
 		internal static void Clear()
@@ -115,7 +118,6 @@ namespace UnityEngine
 			colliders.Clear(); bodies.Clear(); grid.Clear(); dynGrid.Clear(); statics.Clear(); big.Clear(); dynBig.Clear(); loose.Clear();
 			dyn.Clear(); dynSolid.Clear(); pairs.Clear(); lastPairs.Clear(); pairList.Clear(); lastPairList.Clear();
 			nextId = 0;
-			Array.Clear(ignored);
 		}
 
 		// Nearest hit among enabled colliders of active objects in layerMask (triggers too); a ray starting inside hits at 0.
