@@ -140,10 +140,12 @@ namespace UnityEngine
 			return best;
 		}
 
-		// One fixed step: bodies move by velocity (an axis at a time, undone if it makes a new solid overlap), then triggers.
+		// One fixed step, in Box2D's order: triggers at the positions the step starts from (so a shot that appears inside
+		// an enemy hits it), then bodies move by velocity (an axis at a time, undone if it makes a new solid overlap).
 		internal static void Simulate(float dt)
 		{
 			Gather();
+			Triggers();
 			foreach (Rigidbody2D body in bodies)
 			{
 				if (body.destroyed || !body.gameObject.activeInHierarchy) continue;
@@ -154,7 +156,6 @@ namespace UnityEngine
 				MoveAxis(body, new Vector3(0f, vel.y * dt, 0f));
 			}
 			foreach (Collider2D c in dyn) c.Refresh();
-			Triggers();
 		}
 
 		// Refreshes the shapes that changed and sorts the live colliders: static ones (no rigidbody) go in the grid, which
