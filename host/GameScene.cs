@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using PixelArtRotation;
 using UnityStandardAssets.ImageEffects;
+using static Prefabs;
 
 public static class GameScene {
 	// Pool sizes: enough for a busy moment (a mole fight, a launcher blast over gold blocks, a long blaster burst).
@@ -104,7 +105,7 @@ public static class GameScene {
 			EnemyProjectile e = g.AddComponent<EnemyProjectile>();
 			e.sr = g.AddComponent<SpriteRenderer>();
 			e.rig_2d = g.AddComponent<Rigidbody2D>();
-			e.coll_2d = Circle(g, 0.15f);
+			e.coll_2d = Circle(g, 0.15f, true);
 			e.fire_source = g.AddComponent<AudioSource>();
 			e.collided_source = g.AddComponent<AudioSource>();
 			g.AddComponent<SoundVolume>();
@@ -115,7 +116,7 @@ public static class GameScene {
 			g.name = "Falling Stalag";
 			g.layer = Layers.Item;
 			FallingStalag s = g.AddComponent<FallingStalag>();
-			Circle(g, 0.7f);
+			Circle(g, 0.7f, true);
 			s.explode_source = g.AddComponent<AudioSource>();
 			g.AddComponent<SoundVolume>();
 			s.player_script = p;
@@ -140,7 +141,7 @@ public static class GameScene {
 			LaserBullet b = g.AddComponent<LaserBullet>();
 			g.AddComponent<Bullet>();
 			b.rig_2d = g.AddComponent<Rigidbody2D>();
-			b.coll_2d = Circle(g, 0.15f);
+			b.coll_2d = Circle(g, 0.15f, true);
 			b.sr = g.AddComponent<SpriteRenderer>();
 			b.pr = g.AddComponent<PixelRotation>();
 			b.ps = g.AddComponent<ParticleSystem>();
@@ -155,7 +156,7 @@ public static class GameScene {
 			g.AddComponent<Bullet>();
 			b.rigidbody_2d = g.AddComponent<Rigidbody2D>();
 			// Player turns the rocket's BoxCollider2D (the first in its children) to the aim.
-			b.collider_2d = Box(g, new Vector2(0.2f, 0.2f), Vector2.zero, true);
+			b.collider_2d = Box(g, 0.2f, 0.2f, true);
 			b.sprite_renderer = g.AddComponent<SpriteRenderer>();
 			b.pr = g.AddComponent<PixelRotation>();
 			b.lit = g.AddComponent<Light>();
@@ -170,7 +171,7 @@ public static class GameScene {
 			GameObject splosion = Child(g, "Splosion", Vector3.zero);
 			splosion.layer = Layers.Weapon;
 			splosion.AddComponent<Rigidbody2D>();
-			b.trigger_2d = Circle(splosion, 1.5f);
+			b.trigger_2d = Circle(splosion, 1.5f, true);
 			b.splode_script = splosion.AddComponent<LauncherSplosion>();
 			b.splode_script.cam_script = mc;
 			b.anim_renderer = splosion.AddComponent<SpriteRenderer>();
@@ -185,7 +186,7 @@ public static class GameScene {
 			SoloshotBullet b = g.AddComponent<SoloshotBullet>();
 			g.AddComponent<Bullet>();
 			b.rig_2d = g.AddComponent<Rigidbody2D>();
-			b.coll_2d = Circle(g, 0.15f);
+			b.coll_2d = Circle(g, 0.15f, true);
 			b.sr = g.AddComponent<SpriteRenderer>();
 			b.pr = g.AddComponent<PixelRotation>();
 			b.hit_source = g.AddComponent<AudioSource>();
@@ -207,7 +208,7 @@ public static class GameScene {
 		pl.tag = "Player";
 		pl.AddComponent<Rigidbody2D>();
 		// The solid collider sits at the feet: 0.6 x 0.4 fits a corridor one block (1.5) wide.
-		Box(pl, new Vector2(0.6f, 0.4f), new Vector2(0f, -0.3f), false);
+		Box(pl, 0.6f, 0.4f, false).offset = new Vector2(0f, -0.3f);
 		Player p = pl.AddComponent<Player>();
 		p.block_layer = 1 << Layers.Block;
 		// Player.RecoverFall frees the weapon together with the movement.
@@ -229,7 +230,7 @@ public static class GameScene {
 		GameObject hitbox = Child(pl, "Projectile Collider", Vector3.zero);
 		hitbox.tag = "Projectile Collider";
 		hitbox.AddComponent<Rigidbody2D>();
-		Box(hitbox, new Vector2(0.5f, 0.7f), Vector2.zero, true);
+		Box(hitbox, 0.5f, 0.7f, true);
 
 		p.dust_ps = Child(pl, "Dust", new Vector3(0f, -0.3f, 0f)).AddComponent<ParticleSystem>();
 		p.splash_ps = Child(pl, "Splash", new Vector3(0f, -0.3f, 0f)).AddComponent<ParticleSystem>();
@@ -325,7 +326,7 @@ public static class GameScene {
 		p.force_gun_collider_transform = fg_pivot.transform;
 		GameObject fg_area = Child(fg_pivot, "Force Gun Area", new Vector3(1.5f, 0f, 0f));
 		fg_area.AddComponent<Rigidbody2D>();
-		Circle(fg_area, 1.5f);
+		Circle(fg_area, 1.5f, true);
 		p.force_gun_collider_script = fg_area.AddComponent<ForceGunCollider>();
 
 		// Pulse rifle: the ray's box starts at the pivot and runs 6 along its x (PulseRifleCollider lengthens it
@@ -333,7 +334,8 @@ public static class GameScene {
 		GameObject pr_area = Child(p.weapons_go[4], "Pulse Rifle Area", Vector3.zero);
 		pr_area.AddComponent<Rigidbody2D>();
 		PulseRifleCollider prc = pr_area.AddComponent<PulseRifleCollider>();
-		prc.box_2d = Box(pr_area, new Vector2(6f, 0.3425f), new Vector2(3f, 0f), true);
+		prc.box_2d = Box(pr_area, 6f, 0.3425f, true);
+		prc.box_2d.offset = new Vector2(3f, 0f);
 		p.pulse_rifle_collider_transform = pr_area.transform;
 		p.pulse_rifle_collider_script = prc;
 		p.pulse_rifle_beam_point = Child(pr_area, "Beam Point", Vector3.zero).transform;
@@ -359,13 +361,6 @@ public static class GameScene {
 		return g;
 	}
 
-	static GameObject Child(GameObject parent, string name, Vector3 local_pos) {
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		g.transform.localPosition = local_pos;
-		return g;
-	}
-
 	// A pool parent at the origin with count active children, each made by fill.
 	static GameObject Pool(string name, int count, Action<GameObject> fill) {
 		GameObject parent = Root(name, Vector3.zero);
@@ -377,23 +372,8 @@ public static class GameScene {
 	static Transform Border(Vector3 pos, Vector2 size) {
 		GameObject g = Root("Bullet Border", pos);
 		g.tag = "Bullet Border";
-		Box(g, size, Vector2.zero, true);
+		Box(g, size.x, size.y, true);
 		return g.transform;
-	}
-
-	static BoxCollider2D Box(GameObject g, Vector2 size, Vector2 offset, bool trigger) {
-		BoxCollider2D b = g.AddComponent<BoxCollider2D>();
-		b.size = size;
-		b.offset = offset;
-		b.isTrigger = trigger;
-		return b;
-	}
-
-	static CircleCollider2D Circle(GameObject g, float radius) {
-		CircleCollider2D c = g.AddComponent<CircleCollider2D>();
-		c.radius = radius;
-		c.isTrigger = true;
-		return c;
 	}
 
 	static void SetLayer(GameObject g, int layer) {

@@ -54,13 +54,17 @@ public static class Prefabs {
 		});
 	}
 
-	// ---- small shared parts ----
+	// ---- small shared parts (GameScene builds with them too) ----
 
-	static GameObject Child(GameObject parent, string name, float x, float y) {
+	internal static GameObject Child(GameObject parent, string name, Vector3 local_pos) {
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent.transform, false);
-		go.transform.localPosition = new Vector3(x, y, 0f);
+		go.transform.localPosition = local_pos;
 		return go;
+	}
+
+	internal static GameObject Child(GameObject parent, string name, float x, float y) {
+		return Child(parent, name, new Vector3(x, y, 0f));
 	}
 
 	static GameObject Tagged(string name, string tag) {
@@ -69,14 +73,14 @@ public static class Prefabs {
 		return go;
 	}
 
-	static BoxCollider2D Box(GameObject go, float w, float h, bool trigger) {
+	internal static BoxCollider2D Box(GameObject go, float w, float h, bool trigger) {
 		BoxCollider2D b = go.AddComponent<BoxCollider2D>();
 		b.size = new Vector2(w, h);
 		b.isTrigger = trigger;
 		return b;
 	}
 
-	static CircleCollider2D Circle(GameObject go, float r, bool trigger) {
+	internal static CircleCollider2D Circle(GameObject go, float r, bool trigger) {
 		CircleCollider2D c = go.AddComponent<CircleCollider2D>();
 		c.radius = r;
 		c.isTrigger = trigger;
