@@ -169,9 +169,9 @@ public class FlowTests {
 		using (Game g = new Game(1)) {
 			g.Play(2);
 			g.Do("press Pause");
-			g.Do(MenuTests.Up);
+			g.Tap("Vertical", 1);
 			Assert.Equal("Main Menu", MenuTests.Highlighted(g.Do("gui"), PauseRows));
-			g.Do(MenuTests.Up);
+			g.Tap("Vertical", 1);
 			Assert.Equal("Home", MenuTests.Highlighted(g.Do("gui"), PauseRows));
 			g.Do("press Return");
 			Assert.Equal(1f, Time.timeScale);

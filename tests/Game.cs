@@ -23,6 +23,11 @@ public class Game : IDisposable {
 		return output.ToString();
 	}
 
+	// One frame with the axis held, as a tap of a key, then the 0.2 s before a menu takes another step.
+	public string Tap(string axis, int value) {
+		return Do("hold " + axis + " " + value, "wait 0.02", "release " + axis, "wait 0.2");
+	}
+
 	// From the main menu through the loading screen into the game, at the saved level.
 	public string Play(int level = 1) {
 		PlayerPrefs.SetInt("level", level);

@@ -5,9 +5,6 @@ using UnityEngine;
 using Xunit;
 
 public class MenuTests {
-	// One step, then the 0.2 s until the menu takes another.
-	public static readonly string[] Up = { "hold Vertical 1", "wait 0.02", "release Vertical", "wait 0.2" };
-	public static readonly string[] Down = { "hold Vertical -1", "wait 0.02", "release Vertical", "wait 0.2" };
 	static readonly string[] Rows = { "Play", "Settings", "Controls", "Credits", "Quit" };
 
 	// The one of the labels a menu highlights: it is drawn twice (a black shadow, then white 2 px higher).
@@ -60,7 +57,7 @@ public class MenuTests {
 	public void UpFromPlayWrapsToQuitAndEquipEndsTheProgram() {
 		using (Game g = new Game(1)) {
 			Assert.Equal("Play", Highlighted(g.Do("gui"), Rows));
-			g.Do(Up);
+			g.Tap("Vertical", 1);
 			Assert.Equal("Quit", Highlighted(g.Do("gui"), Rows));
 			Assert.DoesNotContain("quit", g.Do("press Equip"));
 			Assert.Contains("quit", Game.Lines(g.Do("wait 0.2"), "quit"));
@@ -83,24 +80,24 @@ public class MenuTests {
 	[Fact]
 	public void SettingsChangedWithTheArrowsAreSavedOnBackAndShownAtTheNextStart() {
 		using (Game g = new Game(1)) {
-			g.Do(Down);
+			g.Tap("Vertical", -1);
 			Assert.Contains("scene settings", g.Do("press Return", "wait 0.2"));
 			g.Do("hold Horizontal -1", "wait 0.5", "release Horizontal");
 			// Up from Music wraps to Back, then Gamepad.
-			g.Do(Up);
-			g.Do(Up);
+			g.Tap("Vertical", 1);
+			g.Tap("Vertical", 1);
 			Assert.Equal("Gamepad", Highlighted(g.Do("gui"), "Music", "Gamepad", "Back"));
 			g.Do("hold Horizontal 1", "wait 0.2", "release Horizontal");
 			// Nothing is saved before leaving.
 			Assert.Equal(0.75f, PlayerPrefs.GetFloat("music_volume"));
 			Assert.Equal(0, PlayerPrefs.GetInt("gamepad"));
-			g.Do(Down);
+			g.Tap("Vertical", -1);
 			Assert.Contains("scene main_menu", g.Do("press Return", "wait 0.2"));
 			Assert.Equal(0.15f, PlayerPrefs.GetFloat("music_volume"), 3);
 			Assert.Equal(1, PlayerPrefs.GetInt("gamepad"));
 			Program.Setup(g.prefs_path, 1);
 			g.Do("wait 1.3");
-			g.Do(Down);
+			g.Tap("Vertical", -1);
 			string gui = g.Do("press Return", "wait 0.2", "gui");
 			Assert.Contains("texture 964,261 26x16", gui);
 			Assert.Contains(" 16x16 ", gui);
@@ -110,10 +107,10 @@ public class MenuTests {
 	[Fact]
 	public void SettingBarsStopAtTheirEnds() {
 		using (Game g = new Game(1)) {
-			g.Do(Down);
+			g.Tap("Vertical", -1);
 			// Music 0.75 held Left for 60 frames of -0.02, sound 1 held Right.
 			g.Do("press Return", "wait 0.2", "hold Horizontal -1", "wait 1", "release Horizontal");
-			g.Do(Down);
+			g.Tap("Vertical", -1);
 			g.Do("hold Horizontal 1", "wait 0.2", "release Horizontal", "hold Vertical 1", "wait 0.3", "release Vertical", "press Return", "wait 0.2");
 			Assert.Equal(0f, PlayerPrefs.GetFloat("music_volume"));
 			Assert.Equal(1f, PlayerPrefs.GetFloat("sound_volume"));
@@ -124,8 +121,8 @@ public class MenuTests {
 	[Fact]
 	public void ControlsScreenShowsControlsAndReturnGoesBack() {
 		using (Game g = new Game(1)) {
-			g.Do(Down);
-			g.Do(Down);
+			g.Tap("Vertical", -1);
+			g.Tap("Vertical", -1);
 			Assert.Contains("scene controls", g.Do("press Return", "wait 0.2"));
 			string gui = g.Do("gui");
 			Assert.Contains("\"Controls\"", gui);
@@ -138,8 +135,8 @@ public class MenuTests {
 	[Fact]
 	public void CreditsScreenShowsTheCreditsAndEquipGoesBack() {
 		using (Game g = new Game(1)) {
-			g.Do(Up);
-			g.Do(Up);
+			g.Tap("Vertical", 1);
+			g.Tap("Vertical", 1);
 			Assert.Contains("scene credits", g.Do("press Equip", "wait 0.2"));
 			string gui = g.Do("gui");
 			Assert.Contains("Sam Carver", gui);

@@ -239,9 +239,10 @@ public class PlayerTests {
 		g.Do("wait 0.1");
 	}
 
-	// One frame with the axis held, as a tap of the key, then the shop's 0.2 s scroll pause.
+	// A tap in the shop, then what it shows.
 	static string Tap(Game g, string axis, int value) {
-		return g.Do("hold " + axis + " " + value, "wait 0.02", "release " + axis, "wait 0.2", "gui");
+		g.Tap(axis, value);
+		return g.Do("gui");
 	}
 
 	[Fact]
