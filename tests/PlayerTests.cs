@@ -68,6 +68,9 @@ public class PlayerTests {
 			// blaster level 1 reloads in 0.13 s: shots at 0, 0.13, 0.27 and 0.4 s
 			Assert.Equal("326", Cave.Box(g, "348,4"));
 			Assert.Equal(4, Cave.Named("Blaster Bullet").Count(b => b.transform.position.x > 20f));
+			// the reload bar is cut to the cooldown that has passed, then full again
+			Assert.Contains("texture 278,5 0x64 ammo_red_2d\n", g.Do("press Fire", "gui"));
+			Assert.Contains("texture 278,5 60x64 ammo_red_2d\n", g.Do("wait 0.15", "gui"));
 		}
 	}
 

@@ -24,7 +24,7 @@ namespace UnityEngine
 	public class GUIRecord
 	{
 		public string kind;		// "box" | "texture"
-		public Rect rect;		// absolute: the enclosing groups' offsets are applied
+		public Rect rect;		// absolute: the enclosing groups' offsets and clipping are applied
 		public string text;		// box text (null for textures)
 		public Color color;		// GUI.color at the call
 		public string texture;	// texture name (null for boxes)
@@ -37,18 +37,31 @@ namespace UnityEngine
 		public static List<GUIRecord> records = new List<GUIRecord>();
 		public static Color color = Color.white;
 		public static GUISkin skin;
-		static List<Vector2> groups = new List<Vector2>();
+		static List<Rect> groups = new List<Rect>();	// absolute and unclipped
 
 		// Engine-core calls it before the OnGUI pass of each frame.
 		internal static void BeginFrame() { records.Clear(); groups.Clear(); }
 
 		internal static void Reset() { BeginFrame(); color = Color.white; skin = null; }
 
-		static Rect Abs(Rect r)
+		static Rect Offset(Rect r)
 		{
 			if (groups.Count == 0) return r;
-			Vector2 o = groups[groups.Count - 1];
+			Rect o = groups[groups.Count - 1];
 			return new Rect(r.x + o.x, r.y + o.y, r.width, r.height);
+		}
+
+		// Placed in the innermost group and clipped to every enclosing group, as Unity draws it.
+		// A rect clipped away entirely is recorded 0 wide (or 0 high), not left out.
+		static Rect Abs(Rect r)
+		{
+			Rect a = Offset(r);
+			foreach (Rect g in groups)
+			{
+				float x = Mathf.Max(a.xMin, g.xMin), y = Mathf.Max(a.yMin, g.yMin);
+				a = new Rect(x, y, Mathf.Max(0f, Mathf.Min(a.xMax, g.xMax) - x), Mathf.Max(0f, Mathf.Min(a.yMax, g.yMax) - y));
+			}
+			return a;
 		}
 
 		public static void Box(Rect position, string text) { Box(position, text, null); }
@@ -65,8 +78,7 @@ namespace UnityEngine
 
 		public static void BeginGroup(Rect position)
 		{
-			Rect a = Abs(position);
-			groups.Add(new Vector2(a.x, a.y));
+			groups.Add(Offset(position));
 		}
 
 		public static void EndGroup()
