@@ -142,7 +142,8 @@ public class WeaponTable : MonoBehaviour {
 						break;
 					}
 					// Called after the saved level is raised so the player's weapons reflect the
-					// new level.
+					// new level. The ammo and weapon in hand are saved first, as InitWeapons reloads them.
+					player_script.SaveAmmoPrefs ();
 					player_script.InitWeapons ();
 					cam_script.menu_buy_sound.Play ();
 					UpdateFocus ();

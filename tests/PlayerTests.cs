@@ -238,7 +238,8 @@ public class PlayerTests {
 	}
 
 	static void AtTheMerchant(Game g) {
-		g.player.transform.position = new Vector3(22.9f, -13f, -1f);
+		Vector3 m = GameObject.FindWithTag("Merchant").transform.position;
+		g.player.transform.position = new Vector3(m.x - 0.9f, m.y - 0.96f, -1f);
 		g.Do("wait 0.1");
 	}
 
@@ -252,7 +253,9 @@ public class PlayerTests {
 	public void TheShopSellsAnUpgradeAndTheHudCashFalls() {
 		// job 13
 		using (Game g = new Game(1)) {
-			g.Play(1);
+			PlayerPrefs.SetInt("blaster_ammo", 330);
+			g.Play(2);
+			g.Do("wait 2.5", "mouse 1920 540", "hold Fire", "wait 0.5", "release Fire");
 			AtTheMerchant(g);
 			string gui = g.Do("press Equip", "gui");
 			Assert.Contains("\"blaster\"", gui);
@@ -261,6 +264,8 @@ public class PlayerTests {
 			gui = g.Do("press GPS", "gui");
 			Assert.Equal(2, PlayerPrefs.GetInt("blaster"));
 			Assert.Contains("box 504,4 32x32 \"0\"", gui);
+			// the spent ammo is not handed back
+			Assert.Contains("box 348,4 32x32 \"326\"", gui);
 			Assert.Contains("\"/660\"", gui);
 			Assert.Contains("\"level 2\"", gui);
 			Assert.Contains("\"9 000\" alpha 0.50", gui);
