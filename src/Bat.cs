@@ -265,7 +265,7 @@ public class Bat : MonoBehaviour {
 		if (mod < 0.5f) {
 			last_dir -= test;
 		} else {
-			last_dir += test;
+			last_dir += 45 - test;
 		}
 		last_dir_v2 = DegToVec (last_dir);
 		// Turns add up, so with i = 1 the tried headings are 0, +45, -45, +90, -90, +135, -135 and

@@ -286,7 +286,7 @@ public class Rat : MonoBehaviour {
         }
         else
         {
-            last_dir += q;
+            last_dir += 45 - q;
         }
         last_dir_v2 = DegToVec(last_dir);
         // The loop probes headings turn_dist ahead. The cumulative offsets are +45, -45, +90, -90,
