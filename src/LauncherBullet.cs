@@ -50,6 +50,7 @@ public class LauncherBullet : MonoBehaviour {
         splosion_lit.range = 2.5f;
         break;
     }
+    anim_renderer.sprite = anim_sprites[0];
     cam_script = Camera.main.GetComponent<MainCam>();
     player_pos = GameObject.Find("Player").transform;
   }
