@@ -428,6 +428,19 @@ public class LauncherSplosion : MonoBehaviour {
 
   void OnDisable () {
     blocks = new List<Block>();
+    chests = new List<Chest>();
+    stalag = new List<Stalagmite>();
     bats = new List<Bat>();
+    dead_bats = new List<Bat>();
+    rats = new List<Rat>();
+    dead_rats = new List<Rat>();
+    eyes = new List<OneEye>();
+    dead_eyes = new List<OneEye>();
+    explants = new List<ExplodingPlant>();
+    frogs = new List<Frog>();
+    dead_frogs = new List<Frog>();
+    robots = new List<Robot>();
+    dead_robots = new List<Robot>();
+    moles = new List<Mole>();
   }
 }
