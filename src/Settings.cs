@@ -419,6 +419,7 @@ public class Settings : MonoBehaviour
                 case 5:
                     if (gamepad_i == 0) { gamepad_i = 1; } else { gamepad_i = 0; } 
                     menu_click_sound.Play();
+                    if (gamepad_i == 1) { Cursor.visible = false; } else { Cursor.visible = true; } 
                     break;
                 case 6:
                     // The load is delayed 0.1 s so the click, started in this same frame, is heard
