@@ -1232,7 +1232,8 @@ bool sleep_routine_enabled = true;
 
 
 	IEnumerator NewTrackAfter(float t, bool random_track) {
-		yield return new WaitForSeconds(t);
+		// The clip plays on in real time while the game is paused or slowed, so the wait does too.
+		yield return new WaitForSecondsRealtime(t);
 		NextTrack(random_track);
 	}
 

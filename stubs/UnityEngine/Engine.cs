@@ -288,9 +288,11 @@ namespace UnityEngine
 			c.frame = Time.frameCount;
 			c.wait = c.routine.Current;
 			if (c.wait is WaitForSeconds w) c.until = Time.now + w.seconds;
+			if (c.wait is WaitForSecondsRealtime r) c.until = Time.unscaledNow + r.seconds;
 		}
 
-		// yield null: next frame; WaitForSeconds: scaled time; AsyncOperation: when done. Never the frame it yielded in.
+		// yield null: next frame; WaitForSeconds: scaled time; WaitForSecondsRealtime: unscaled time; AsyncOperation: when done.
+		// Never the frame it yielded in.
 		static void ResumeCoroutines()
 		{
 			for (int i = 0, n = coroutines.Count; i < n; i++)
@@ -298,6 +300,7 @@ namespace UnityEngine
 				Coroutine c = coroutines[i];
 				if (c.done || c.frame == Time.frameCount) continue;
 				if (c.wait is WaitForSeconds && Time.now + 1e-6 < c.until) continue;
+				if (c.wait is WaitForSecondsRealtime && Time.unscaledNow + 1e-6 < c.until) continue;
 				if (c.wait is AsyncOperation op && !op.isDone) continue;
 				Advance(c);
 			}

@@ -165,7 +165,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal object wait;		// what it last yielded
-		internal double until;		// scaled time a WaitForSeconds ends
+		internal double until;		// scaled time a WaitForSeconds ends, unscaled for WaitForSecondsRealtime
 		internal int frame;			// the frame it last yielded in
 		internal bool done;
 	}
@@ -174,5 +174,11 @@ namespace UnityEngine
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+
+	public class WaitForSecondsRealtime
+	{
+		internal float seconds;
+		public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
 	}
 }
