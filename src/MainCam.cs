@@ -1802,10 +1802,13 @@ bool sleep_routine_enabled = true;
 		}
 
 		multikilling = true;
-		// The banner stays up for t scaled seconds.
+		int banner = ++banners_shown;
+		// The banner stays up for t scaled seconds, unless a newer one has taken its place.
 		yield return new WaitForSeconds(t);
-		longshot_crosshair_sprite.enabled = false;
-		multikilling = false;
+		if(banner==banners_shown) {
+			longshot_crosshair_sprite.enabled = false;
+			multikilling = false;
+		}
 
 	}
 
@@ -1830,6 +1833,7 @@ bool sleep_routine_enabled = true;
 	}
 
 	bool multikilling = false;
+	int banners_shown;
 
 	GUIStyle multikill_style;
 	GUIStyle multikill_style_black;
