@@ -72,11 +72,11 @@ public class Controls : MonoBehaviour {
 		if (Input.GetButtonDown("Equip") || Input.GetKeyDown(KeyCode.Return)) {
 			menu_click_sound.Play ();
 			// The 0.1 s delay lets the click sound start before the scene changes.
-			StartCoroutine (LoadScene2 ("main_menu"));
+			StartCoroutine (LoadSceneDelayed ("main_menu"));
 		}
 	}
 
-	private IEnumerator LoadScene2(string s) {
+	private IEnumerator LoadSceneDelayed(string s) {
 		yield return new WaitForSeconds (0.1f);
 		SceneManager.LoadScene (s);
 	}

@@ -13,18 +13,18 @@ public class Credits : MonoBehaviour {
 
 	private GUIStyle title_style;
 	private GUIStyle credits_style;
-	private GUIStyle credits_t_style;
+	private GUIStyle credits_headings_style;
 	private GUIStyle title_highlight_style;
 	private GUIStyle title_shadow_style;
 
 	private Rect title_rect;
 	private Rect credits_rect;
-	private Rect credits_t_rect;
+	private Rect credits_headings_rect;
 
 	private Rect quit_rect;
 
 	private string credits_text;
-	private string credits_t_text;
+	private string credits_headings_text;
 
 	// Use this for initialization
 	void Start () {
@@ -47,7 +47,7 @@ public class Credits : MonoBehaviour {
 
 		// Both boxes share the same full-height rect, so the dimmed role headings and the lines
 		// under them line up only through matching newline counts.
-		GUI.Box (credits_t_rect, credits_t_text, credits_t_style);
+		GUI.Box (credits_headings_rect, credits_headings_text, credits_headings_style);
 		GUI.Box (credits_rect, credits_text, credits_style);
 
 		GUI.Box (quit_rect, "Back", title_shadow_style);
@@ -69,11 +69,11 @@ public class Credits : MonoBehaviour {
 		credits_style.normal.textColor = new Color (1f, 1f, 1f, 1f);
 		credits_style.alignment = TextAnchor.MiddleCenter;
 
-		credits_t_style = new GUIStyle ();
-		credits_t_style.fontSize = Mathf.RoundToInt (Screen.height * 0.034f);
+		credits_headings_style = new GUIStyle ();
+		credits_headings_style.fontSize = Mathf.RoundToInt (Screen.height * 0.034f);
 		// Half alpha sets the role headings apart from the entries.
-		credits_t_style.normal.textColor = new Color (1f, 1f, 1f, 0.5f);
-		credits_t_style.alignment = TextAnchor.MiddleCenter;
+		credits_headings_style.normal.textColor = new Color (1f, 1f, 1f, 0.5f);
+		credits_headings_style.alignment = TextAnchor.MiddleCenter;
 
 		title_highlight_style = new GUIStyle ();
 		title_highlight_style.fontSize = Mathf.RoundToInt (Screen.height * 0.05f);
@@ -89,25 +89,25 @@ public class Credits : MonoBehaviour {
 		// Starts at the top and covers 98 percent of the height, so centred text sits mid-screen,
 		// under the title and above Back.
 		credits_rect = new Rect (0f, 0, Screen.width, Mathf.RoundToInt (Screen.height * 0.98f));
-		credits_t_rect = new Rect (0f, 0, Screen.width, Mathf.RoundToInt (Screen.height * 0.98f));
+		credits_headings_rect = new Rect (0f, 0, Screen.width, Mathf.RoundToInt (Screen.height * 0.98f));
 
 		quit_rect = new Rect (0f, Mathf.RoundToInt (Screen.height * 0.82f), Screen.width, Mathf.RoundToInt (Screen.height * 0.2f));
 
-		// Every heading in credits_t_text must fall on the same line as its entry here; adding a
+		// Every heading in credits_headings_text must fall on the same line as its entry here; adding a
 		// line to one text needs the same newlines in the other.
 		credits_text = "\n\nSam Carver\n\n\nLee Marlow\n\n\nRobin Ashby\n\n\nKit Sable (sfxr)\n\n\nPixelatto (Pixel Perfect),  Asthree Works (Pixel Art Rotation),\nPixel Placement (iTween),  Jordan Vale (Sound Manager)\n\n\nTen by Twenty, Chequered Ink";
-		credits_t_text = "Programming\n\n\nPixel Art\n\n\nMusic\n\n\nSound\n\n\nPlugins\n\n\n\nFonts";
+		credits_headings_text = "Programming\n\n\nPixel Art\n\n\nMusic\n\n\nSound\n\n\nPlugins\n\n\n\nFonts";
 	}
 
 	private void EnterButton() {
 		if (Input.GetButtonDown("Equip") || Input.GetKeyDown(KeyCode.Return)) {
 			menu_click_sound.Play ();
 			// The 0.1 s delay lets the click sound start before the scene changes.
-			StartCoroutine (LoadScene2 ("main_menu"));
+			StartCoroutine (LoadSceneDelayed ("main_menu"));
 		}
 	}
 
-	private IEnumerator LoadScene2(string s) {
+	private IEnumerator LoadSceneDelayed(string s) {
 		yield return new WaitForSeconds (0.1f);
 		SceneManager.LoadScene (s);
 	}

@@ -154,19 +154,19 @@ public class MainMenu : MonoBehaviour {
 		if (Input.GetButtonDown ("Equip") || Input.GetKeyDown (KeyCode.Return)) {
 			switch (focus) {
 			case 0:
-				StartCoroutine (LoadScene2 ("loading"));
+				StartCoroutine (LoadSceneDelayed ("loading"));
 				break;
 			case 1:
-				StartCoroutine (LoadScene2 ("settings"));
+				StartCoroutine (LoadSceneDelayed ("settings"));
 				break;
 			case 2:
-				StartCoroutine (LoadScene2 ("controls"));
+				StartCoroutine (LoadSceneDelayed ("controls"));
 				break;
 			case 3:
-				StartCoroutine (LoadScene2 ("credits"));
+				StartCoroutine (LoadSceneDelayed ("credits"));
 				break;
 			case 4:
-				StartCoroutine (Quit2 ());
+				StartCoroutine (QuitDelayed ());
 				break;
 			default:
 				break;
@@ -176,14 +176,14 @@ public class MainMenu : MonoBehaviour {
 		}
 	}
 
-	IEnumerator LoadScene2(string s){
+	IEnumerator LoadSceneDelayed(string s){
 		// The 0.1 s wait lets the click sound, started in the same frame, be heard before the
 		// scene is replaced.
 		yield return new WaitForSeconds (0.1f);
 		SceneManager.LoadScene (s);
 	}
 
-	IEnumerator Quit2(){
+	IEnumerator QuitDelayed(){
 		yield return new WaitForSeconds (0.1f);
 		Application.Quit ();
 	}

@@ -19,9 +19,9 @@ public class Settings : MonoBehaviour
     GUIStyle title_highlight_style;
     GUIStyle title_shadow_style;
 
-    GUIStyle titlel_style;
-    GUIStyle titlel_highlight_style;
-    GUIStyle titlel_shadow_style;
+    GUIStyle label_style;
+    GUIStyle label_highlight_style;
+    GUIStyle label_shadow_style;
 
     Rect main_title_rect;
     Rect music_rect;
@@ -112,15 +112,15 @@ public class Settings : MonoBehaviour
         // 86 px.
         if (focus == 0) //Music
         {
-            GUI.Box(music_rect, "Music", titlel_shadow_style);
-            GUI.Box(new Rect(0f, music_rect.yMin - 2f, music_rect.width, music_rect.height), "Music", titlel_highlight_style);
+            GUI.Box(music_rect, "Music", label_shadow_style);
+            GUI.Box(new Rect(0f, music_rect.yMin - 2f, music_rect.width, music_rect.height), "Music", label_highlight_style);
 
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), music_rect.yMin + 4f, 180f, 26f), border_2d);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f) + 4f, music_rect.yMin + 8f, Mathf.RoundToInt(172f * music_f), 16f), white_2d);
         }
         else
         {
-            GUI.Box(music_rect, "Music", titlel_style);
+            GUI.Box(music_rect, "Music", label_style);
 
             // GUI.color stays in effect for every later draw call, so it must go back to opaque
             // white or the following rows inherit the 50% alpha.
@@ -132,15 +132,15 @@ public class Settings : MonoBehaviour
 
         if (focus == 1) //Sound
         {
-            GUI.Box(sound_rect, "Sound", titlel_shadow_style);
-            GUI.Box(new Rect(0f, sound_rect.yMin - 2f, sound_rect.width, sound_rect.height), "Sound", titlel_highlight_style);
+            GUI.Box(sound_rect, "Sound", label_shadow_style);
+            GUI.Box(new Rect(0f, sound_rect.yMin - 2f, sound_rect.width, sound_rect.height), "Sound", label_highlight_style);
 
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), sound_rect.yMin + 4f, 180f, 26f), border_2d);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f) + 4f, sound_rect.yMin + 8f, Mathf.RoundToInt(172f * sound_f), 16f), white_2d);
         }
         else
         {
-            GUI.Box(sound_rect, "Sound", titlel_style);
+            GUI.Box(sound_rect, "Sound", label_style);
 
             GUI.color = new Color(1f,1f,1f,0.5f);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), sound_rect.yMin + 4f, 180f, 26f), border_flat_2d);
@@ -150,15 +150,15 @@ public class Settings : MonoBehaviour
 
         if (focus == 2) //Screen Shake
         {
-            GUI.Box(screen_shake_rect, "Screen Shake", titlel_shadow_style);
-            GUI.Box(new Rect(0f, screen_shake_rect.yMin - 2f, screen_shake_rect.width, screen_shake_rect.height), "Screen Shake", titlel_highlight_style);
+            GUI.Box(screen_shake_rect, "Screen Shake", label_shadow_style);
+            GUI.Box(new Rect(0f, screen_shake_rect.yMin - 2f, screen_shake_rect.width, screen_shake_rect.height), "Screen Shake", label_highlight_style);
 
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), screen_shake_rect.yMin + 4f, 180f, 26f), border_2d);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f) + 4f, screen_shake_rect.yMin + 8f, Mathf.RoundToInt(172f * screen_shake_f), 16f), white_2d);
         }
         else
         {
-            GUI.Box(screen_shake_rect, "Screen Shake", titlel_style);
+            GUI.Box(screen_shake_rect, "Screen Shake", label_style);
 
             GUI.color = new Color(1f,1f,1f,0.5f);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), screen_shake_rect.yMin + 4f, 180f, 26f), border_flat_2d);
@@ -168,15 +168,15 @@ public class Settings : MonoBehaviour
 
         if (focus == 3) //Chromatic Aberration
         {
-            GUI.Box(chromatic_rect, "Chromatic Aberration", titlel_shadow_style);
-            GUI.Box(new Rect(0f, chromatic_rect.yMin - 2f, chromatic_rect.width, chromatic_rect.height), "Chromatic Aberration", titlel_highlight_style);
+            GUI.Box(chromatic_rect, "Chromatic Aberration", label_shadow_style);
+            GUI.Box(new Rect(0f, chromatic_rect.yMin - 2f, chromatic_rect.width, chromatic_rect.height), "Chromatic Aberration", label_highlight_style);
 
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), chromatic_rect.yMin + 4f, 180f, 26f), border_2d);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f) + 4f, chromatic_rect.yMin + 8f, Mathf.RoundToInt(172f * chromatic_f), 16f), white_2d);
         }
         else
         {
-            GUI.Box(chromatic_rect, "Chromatic Aberration", titlel_style);
+            GUI.Box(chromatic_rect, "Chromatic Aberration", label_style);
 
             GUI.color = new Color(1f,1f,1f,0.5f);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), chromatic_rect.yMin + 4f, 180f, 26f), border_flat_2d);
@@ -186,15 +186,15 @@ public class Settings : MonoBehaviour
 
         if (focus == 4) //Force Feedback
         {
-            GUI.Box(force_feedback_rect, "Force Feedback", titlel_shadow_style);
-            GUI.Box(new Rect(0f, force_feedback_rect.yMin - 2f, force_feedback_rect.width, force_feedback_rect.height), "Force Feedback", titlel_highlight_style);
+            GUI.Box(force_feedback_rect, "Force Feedback", label_shadow_style);
+            GUI.Box(new Rect(0f, force_feedback_rect.yMin - 2f, force_feedback_rect.width, force_feedback_rect.height), "Force Feedback", label_highlight_style);
 
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), force_feedback_rect.yMin + 4f, 180f, 26f), border_2d);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f) + 4f, force_feedback_rect.yMin + 8f, Mathf.RoundToInt(172f * force_feedback_f), 16f), white_2d);
         }
         else
         {
-            GUI.Box(force_feedback_rect, "Force Feedback", titlel_style);
+            GUI.Box(force_feedback_rect, "Force Feedback", label_style);
 
             GUI.color = new Color(1f,1f,1f,0.5f);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), force_feedback_rect.yMin + 4f, 180f, 26f), border_flat_2d);
@@ -204,8 +204,8 @@ public class Settings : MonoBehaviour
 
         if (focus == 5) //Gamepad
         {
-            GUI.Box(gamepad_rect, "Gamepad", titlel_shadow_style);
-            GUI.Box(new Rect(0f, gamepad_rect.yMin - 2f, gamepad_rect.width, gamepad_rect.height), "Gamepad", titlel_highlight_style);
+            GUI.Box(gamepad_rect, "Gamepad", label_shadow_style);
+            GUI.Box(new Rect(0f, gamepad_rect.yMin - 2f, gamepad_rect.width, gamepad_rect.height), "Gamepad", label_highlight_style);
 
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), gamepad_rect.yMin + 4f, 24f, 26f), box_border_2d);
             // The checkbox is filled only when gamepad mode is 1.
@@ -213,7 +213,7 @@ public class Settings : MonoBehaviour
         }
         else
         {
-            GUI.Box(gamepad_rect, "Gamepad", titlel_style);
+            GUI.Box(gamepad_rect, "Gamepad", label_style);
 
             GUI.color = new Color(1f,1f,1f,0.5f);
             GUI.DrawTexture(new Rect(Mathf.RoundToInt(Screen.width * 0.5f), gamepad_rect.yMin + 4f, 24f, 26f), box_border_flat_2d);
@@ -260,20 +260,20 @@ public class Settings : MonoBehaviour
         title_shadow_style.normal.textColor = new Color(0.0f, 0.0f, 0.0f, 1.0f);
         title_shadow_style.alignment = TextAnchor.MiddleCenter;
 
-        titlel_style = new GUIStyle();
-        titlel_style.fontSize = Mathf.RoundToInt(Screen.height * 0.045f);
-        titlel_style.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 0.5f);
-        titlel_style.alignment = TextAnchor.UpperRight;
+        label_style = new GUIStyle();
+        label_style.fontSize = Mathf.RoundToInt(Screen.height * 0.045f);
+        label_style.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 0.5f);
+        label_style.alignment = TextAnchor.UpperRight;
 
-        titlel_highlight_style = new GUIStyle();
-        titlel_highlight_style.fontSize = Mathf.RoundToInt(Screen.height * 0.045f);
-        titlel_highlight_style.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
-        titlel_highlight_style.alignment = TextAnchor.UpperRight;
+        label_highlight_style = new GUIStyle();
+        label_highlight_style.fontSize = Mathf.RoundToInt(Screen.height * 0.045f);
+        label_highlight_style.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+        label_highlight_style.alignment = TextAnchor.UpperRight;
 
-        titlel_shadow_style = new GUIStyle();
-        titlel_shadow_style.fontSize = Mathf.RoundToInt(Screen.height * 0.045f);
-        titlel_shadow_style.normal.textColor = new Color(0.0f, 0.0f, 0.0f, 1.0f);
-        titlel_shadow_style.alignment = TextAnchor.UpperRight;
+        label_shadow_style = new GUIStyle();
+        label_shadow_style.fontSize = Mathf.RoundToInt(Screen.height * 0.045f);
+        label_shadow_style.normal.textColor = new Color(0.0f, 0.0f, 0.0f, 1.0f);
+        label_shadow_style.alignment = TextAnchor.UpperRight;
 
         main_title_rect = new Rect(0f, 0f, Screen.width, Mathf.RoundToInt(Screen.height * 0.2f));
         // Labels are right-aligned in the left half, with a 16 px gap before the bars, which start
@@ -424,7 +424,7 @@ public class Settings : MonoBehaviour
                 case 6:
                     // The load is delayed 0.1 s so the click, started in this same frame, is heard
                     // before the scene unloads.
-                    StartCoroutine(LoadScene2("main_menu"));
+                    StartCoroutine(LoadSceneDelayed("main_menu"));
                     menu_click_sound.Play();
                     break;
                 default:
@@ -450,7 +450,7 @@ public class Settings : MonoBehaviour
         PlayerPrefs.SetInt("gamepad", gamepad_i);
     }
 
-    IEnumerator LoadScene2(string s)
+    IEnumerator LoadSceneDelayed(string s)
     {
         yield return new WaitForSeconds(0.1f);
 
