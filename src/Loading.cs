@@ -25,9 +25,9 @@ public class Loading : MonoBehaviour
 
     private int level_num;
 
-    private float progress_bar;
-    private float progress_bar_two;
-    private int progress_bar_two_int;
+    private float depth;
+    private float depth_two;
+    private int depth_two_int;
 
     void Start()
     {
@@ -38,15 +38,15 @@ public class Loading : MonoBehaviour
 
         // Level 1 gives 0 and level 19 or above gives 1. Level 10 gives 9/18 = 0.5, doubled and
         // rounded to 1, which picks bg2.
-        progress_bar = Mathf.Min(1, ((float)level_num - 1) / 18);
-        progress_bar_two = (float)progress_bar * 2;
+        depth = Mathf.Min(1, ((float)level_num - 1) / 18);
+        depth_two = depth * 2;
 
-        progress_bar_two_int = Mathf.RoundToInt(progress_bar_two);
-        if (progress_bar_two_int == 1)
+        depth_two_int = Mathf.RoundToInt(depth_two);
+        if (depth_two_int == 1)
         {
             background.sprite = bg2;
         }
-        else if (progress_bar_two_int == 2)
+        else if (depth_two_int == 2)
         {
             background.sprite = bg3;
         }

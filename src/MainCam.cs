@@ -57,7 +57,7 @@ public class MainCam : MonoBehaviour {
 	float longest_shot_t = 10;
 	float gold_collected_t = 50;
 	float destruction_t = 6;
-	string multi_kill_label1 = "";
+	string multi_kill_title = "";
 	string multi_kill_label = "";
 
 public GameObject black_fade;
@@ -97,9 +97,9 @@ bool sleep_routine_enabled = true;
 	Player player_script;
 	public Texture2D cursor_2d;
 	public Transform player_transform;
-	float progress_bar;
-	float progress_bar_two;
-	int progress_bar_two_int;
+	float depth;
+	float depth_two;
+	int depth_two_int;
 	Grids Grid;
 	int screen_shakes;
 	float shake_x;
@@ -203,15 +203,15 @@ bool sleep_routine_enabled = true;
 
 		// Depth factor from 0 to 1. Level 1 gives 0, level 10 gives 0.5, and level 19 or later
 		// gives 1.
-		progress_bar = Mathf.Min(1,(level_num-1)/18f);
+		depth = Mathf.Min(1,(level_num-1)/18f);
 
-		progress_bar_two = progress_bar*2;
+		depth_two = depth*2;
 		// Rock tier 0, 1 or 2. Tier 0 keeps the floor sprite set in the scene.
-		progress_bar_two_int = Mathf.RoundToInt(progress_bar_two);
+		depth_two_int = Mathf.RoundToInt(depth_two);
 
-		if(progress_bar_two_int ==1) {
+		if(depth_two_int ==1) {
 			floor_sr.sprite = soft_rock_floor;
-		} else if(progress_bar_two_int==2) {
+		} else if(depth_two_int==2) {
 			floor_sr.sprite = hard_rock_floor;
 		}
 
@@ -241,7 +241,7 @@ bool sleep_routine_enabled = true;
 			// Moles appear only from level 10, on grids of at least 41. At level 10, 4 - 1.5 = 2.5
 			// rounds to 2, giving 1 chance in 2. From level 19 the range is (0,1), so a mole
 			// always spawns.
-			if(level_num>=10 && Random.Range(0, Mathf.RoundToInt(4-progress_bar*3))==0) {
+			if(level_num>=10 && Random.Range(0, Mathf.RoundToInt(4-depth*3))==0) {
 				// This must run before SpawnEnemies, which keeps enemies away from mole_pos.
 				SpawnMole();
 			}
@@ -302,7 +302,7 @@ bool sleep_routine_enabled = true;
 
 	void OnGUI() {
 		GUI.skin = radical_font;
-		GUIOne();
+		BannerGUI();
 		GUI.skin = main_font;
 		PauseGUI();
 	}
@@ -473,11 +473,11 @@ bool sleep_routine_enabled = true;
 		float rare_spawn = Random.Range(0.00025f, 0.0005f);
 		float medi_spawn = Random.Range(0.0005f, 0.0010f);
 		float comm_spawn = Random.Range(0.0025f, 0.0050f);
-		// Density grows with depth, up to four times at progress 1. For example, a 41x41 grid
-		// (1681 tiles) at progress 0.5 gets 11 to 21 common structures.
-		rare_spawn = rare_spawn+rare_spawn*progress_bar*3;
-		medi_spawn = medi_spawn+medi_spawn*progress_bar*3;
-		comm_spawn = comm_spawn+comm_spawn*progress_bar*3;
+		// Density grows with depth, up to four times at depth 1. For example, a 41x41 grid
+		// (1681 tiles) at depth 0.5 gets 11 to 21 common structures.
+		rare_spawn = rare_spawn+rare_spawn*depth*3;
+		medi_spawn = medi_spawn+medi_spawn*depth*3;
+		comm_spawn = comm_spawn+comm_spawn*depth*3;
 
 		int rare_count = Mathf.RoundToInt(rare_spawn*total_tiles);
 		int medi_count = Mathf.RoundToInt(medi_spawn*total_tiles);
@@ -487,13 +487,13 @@ bool sleep_routine_enabled = true;
 
 		// Rare structures only appear from level 11 (10/18 > 0.5). Medium ones appear from level 6
 		// (5/18 > 0.25).
-		if(progress_bar>0.5f) {
+		if(depth>0.5f) {
 		for (int a = 0; a < rare_count; a++) {
 
 			SetDefiniteGrid(Random.Range(1,grid_size-1), Random.Range(1,grid_size-1), Grid.definite_rare);
 		}
 		}
-		if(progress_bar>0.25f) {
+		if(depth>0.25f) {
 		for (int a = 0; a < medi_count; a++) {
 			SetDefiniteGrid(Random.Range(1,grid_size-1), Random.Range(1,grid_size-1), Grid.definite_medium);
 		}
@@ -523,11 +523,11 @@ bool sleep_routine_enabled = true;
 
 		// Lava appears after level 10 and water from level 3. There is none on levels 1 and 2.
 		// Each covers up to 1% of the tiles.
-		if(progress_bar>0.5f) {
+		if(depth>0.5f) {
 			for (int w = 0; w < w_total; w++) {
 				SetLavaGrid(Random.Range(1, grid_size-1), Random.Range(1, grid_size-1), Grid.water_lava);
 			}
-		} else if(progress_bar>0.1f){
+		} else if(depth>0.1f){
 			for (int l = 0; l < w_total; l++) {
 				SetWaterGrid(Random.Range(1, grid_size-1), Random.Range(1, grid_size-1), Grid.water_lava);
 			}
@@ -539,22 +539,22 @@ bool sleep_routine_enabled = true;
 	/// column, and callers pass at least 1, so the outer ring of the grid always ends up filled by
 	/// FillGrid.
 	/// </summary>
-	void SetDefiniteGrid(int rows, int columns, string[,] s2d) {
+	void SetDefiniteGrid(int rows, int columns, string[,] pattern) {
 
-		int s_rows = Mathf.Min(grid_size-1, rows+s2d.GetLength(0));
-		int s_columns = Mathf.Min(grid_size-1, columns+s2d.GetLength(1));
+		int s_rows = Mathf.Min(grid_size-1, rows+pattern.GetLength(0));
+		int s_columns = Mathf.Min(grid_size-1, columns+pattern.GetLength(1));
 
 		for(int r = rows; r < s_rows; r++) {
 			for(int c = columns; c < s_columns; c++) {
 				// Only unassigned cells are written, so a later definite pattern never overwrites
 				// an earlier one.
 				if(level_grid[r,c]==null) {
-					if(s2d[r-rows, c-columns]=="o") {
+					if(pattern[r-rows, c-columns]=="o") {
 
 						level_grid[r, c] = "";
-					} else if(s2d[r-rows, c-columns]=="g") {
+					} else if(pattern[r-rows, c-columns]=="g") {
 						level_grid[r, c] = Gold_Block;
-					} else if(s2d[r-rows, c-columns]=="d") {
+					} else if(pattern[r-rows, c-columns]=="d") {
 						level_grid[r, c] = Diamond_Block;
 					}
 				}
@@ -562,23 +562,23 @@ bool sleep_routine_enabled = true;
 		}
 	}
 
-	void SetOpenGrid(int rows, int columns, string[,] s2d) {
+	void SetOpenGrid(int rows, int columns, string[,] pattern) {
 		
 
-		int s_rows = Mathf.Min(grid_size-1, rows+s2d.GetLength(0));
-		int s_columns = Mathf.Min(grid_size-1, columns+s2d.GetLength(1));
+		int s_rows = Mathf.Min(grid_size-1, rows+pattern.GetLength(0));
+		int s_columns = Mathf.Min(grid_size-1, columns+pattern.GetLength(1));
 		
 		for(int r = rows; r < s_rows; r++) {
 			for(int c = columns; c < s_columns; c++) {
 			
 					// Unlike the definite patterns, rooms overwrite whatever is already in the
 					// cell.
-					if(s2d[r-rows, c-columns]=="o") {
+					if(pattern[r-rows, c-columns]=="o") {
 						
 						level_grid[r, c] = "";
-					} else if(s2d[r-rows, c-columns]=="w") {
+					} else if(pattern[r-rows, c-columns]=="w") {
 						level_grid[r, c] = "Water";
-					} else if(s2d[r-rows, c-columns]=="l") {
+					} else if(pattern[r-rows, c-columns]=="l") {
 						level_grid[r, c] = "Lava";
 					}
 					
@@ -589,18 +589,18 @@ bool sleep_routine_enabled = true;
 
 
 
-	void SetWaterGrid(int rows, int columns, string[,] s2d) {
+	void SetWaterGrid(int rows, int columns, string[,] pattern) {
 		
 		
-		int s_rows = Mathf.Min(grid_size-1, rows+s2d.GetLength(0));
-		int s_columns = Mathf.Min(grid_size-1, columns+s2d.GetLength(1));
+		int s_rows = Mathf.Min(grid_size-1, rows+pattern.GetLength(0));
+		int s_columns = Mathf.Min(grid_size-1, columns+pattern.GetLength(1));
 		
 		for(int r = rows; r < s_rows; r++) {
 			for(int c = columns; c < s_columns; c++) {
 				
-				if(s2d[r-rows, c-columns]=="w") {
+				if(pattern[r-rows, c-columns]=="w") {
 					level_grid[r, c] = "Water";
-				} else if(s2d[r-rows, c-columns]=="o") {
+				} else if(pattern[r-rows, c-columns]=="o") {
 					level_grid[r,c] = "";
 				}
 				
@@ -608,19 +608,19 @@ bool sleep_routine_enabled = true;
 		}
 	}
 	
-	void SetLavaGrid(int rows, int columns, string[,] s2d) {
+	void SetLavaGrid(int rows, int columns, string[,] pattern) {
 		
 		
-		int s_rows = Mathf.Min(grid_size-1, rows+s2d.GetLength(0));
-		int s_columns = Mathf.Min(grid_size-1, columns+s2d.GetLength(1));
+		int s_rows = Mathf.Min(grid_size-1, rows+pattern.GetLength(0));
+		int s_columns = Mathf.Min(grid_size-1, columns+pattern.GetLength(1));
 		
 		for(int r = rows; r < s_rows; r++) {
 			for(int c = columns; c < s_columns; c++) {
 				
 				// The pattern marks liquid with "w". Here it becomes lava.
-				if(s2d[r-rows, c-columns]=="w") {
+				if(pattern[r-rows, c-columns]=="w") {
 					level_grid[r, c] = "Lava";
-				} else if(s2d[r-rows, c-columns]=="o") {
+				} else if(pattern[r-rows, c-columns]=="o") {
 					level_grid[r,c] = "";
 				}
 				
@@ -648,7 +648,7 @@ bool sleep_routine_enabled = true;
 			float c = Random.Range(0f,1f);
 
 			if (c > 0.09f) {
-				switch(ZeroOneTwo) {
+				switch(BlockTier) {
 				case 0:
 					block_spawned = "SoftGround";
 					break;
@@ -693,7 +693,7 @@ bool sleep_routine_enabled = true;
 			float c = Random.Range(0f,1f);
 
 			if (c > 0.09f) {
-				switch(ZeroOneTwo) {
+				switch(BlockTier) {
 				case 0:
 					block_spawned = "SoftGroundGold";
 					break;
@@ -735,7 +735,7 @@ bool sleep_routine_enabled = true;
 			float c = Random.Range(0f,1f);
 			
 			if (c > 0.09f) {
-				switch(ZeroOneTwo) {
+				switch(BlockTier) {
 				case 0:
 					block_spawned = "SoftGroundDiamond";
 					break;
@@ -780,23 +780,23 @@ bool sleep_routine_enabled = true;
 				// position.
 				if(level_grid[i,j]=="Water" || level_grid[i,j]=="Lava") {
 					if(j!=0) {
-						Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * 1.4999f, -i * 1.4999f-0.375f, 0.99f), Quaternion.identity);
+						Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * grid_space, -i * grid_space-0.375f, 0.99f), Quaternion.identity);
 					} else {
-						Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * 1.4999f, -i * 1.4999f-0.375f, 0.99f), Quaternion.identity);
+						Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * grid_space, -i * grid_space-0.375f, 0.99f), Quaternion.identity);
 					}
 
 				} else if(level_grid[i,j]!="") {
 					if(j!=0) {
-						// 1.4999 must match grid_space. Z gets slightly nearer the camera with
+						// Z gets slightly nearer the camera with
 						// each row, so lower rows draw over the rows above.
-						GameObject g = Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * 1.4999f, -i * 1.4999f, -i*1.4999f*0.001f-0.00078f), Quaternion.identity) as GameObject;
+						GameObject g = Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * grid_space, -i * grid_space, -i*grid_space*0.001f-0.00078f), Quaternion.identity) as GameObject;
 
 						// Blocks get their (row, column) so they can clear their cell through
 						// EmptyGridBlock.
 						g.GetComponent<Block>().GridPos(i,j);
 
 					} else {
-						GameObject g = Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * 1.4999f, -i * 1.4999f, -i*1.4999f*0.001f-0.00078f), Quaternion.identity) as GameObject;
+						GameObject g = Instantiate (Resources.Load("Blocks/" + level_grid[i,j]), new Vector3(j * grid_space, -i * grid_space, -i*grid_space*0.001f-0.00078f), Quaternion.identity) as GameObject;
 
 						g.GetComponent<Block>().GridPos(i,j);
 
@@ -810,15 +810,15 @@ bool sleep_routine_enabled = true;
 
 
 	/// <summary>
-	/// True when (c, r) lies outside the square of half-width offst around the centre. An offset of
+	/// True when (c, r) lies outside the square of half-width offset around the centre. An offset of
 	/// 5 keeps an 11x11 block free of items and enemies.
 	/// </summary>
-	bool SkipGridCentre(int c, int r, int offst) {
+	bool SkipGridCentre(int c, int r, int offset) {
 
-		return (c<half_grid-offst)
-				|| (c>half_grid+offst)
-				|| (r<half_grid-offst)
-				|| (r>half_grid+offst);
+		return (c<half_grid-offset)
+				|| (c>half_grid+offset)
+				|| (r<half_grid-offset)
+				|| (r>half_grid+offset);
 	}
 
 	/// <summary>
@@ -826,12 +826,12 @@ bool sleep_routine_enabled = true;
 	/// right. With no mole, mole_pos stays {0, 0} and only cells in the top-left corner are
 	/// excluded.
 	/// </summary>
-	bool SkipMole(int c, int r, int offst) {
+	bool SkipMole(int c, int r, int offset) {
 
-		return (c<mole_pos[0]-offst)
-			|| (c>mole_pos[0]+offst+1)
-			|| (r<mole_pos[1]-offst)
-			|| (r>mole_pos[1]+offst);
+		return (c<mole_pos[0]-offset)
+			|| (c>mole_pos[0]+offset+1)
+			|| (r<mole_pos[1]-offset)
+			|| (r>mole_pos[1]+offset);
 	}
 
 
@@ -932,10 +932,10 @@ bool sleep_routine_enabled = true;
 	void SpawnEnemies() {
 
 		// s is the level's favourite enemy type, used for one in three spawns. While round(10 *
-		// progress) is 0 or 1, s is always 0.
-		int r = Random.Range(0, Mathf.Min(5, Mathf.RoundToInt(10*progress_bar)));
+		// depth) is 0 or 1, s is always 0.
+		int r = Random.Range(0, Mathf.Min(5, Mathf.RoundToInt(10*depth)));
 
-		int s = Random.Range(r, Mathf.Min(5, Mathf.RoundToInt(10*progress_bar)));
+		int s = Random.Range(r, Mathf.Min(5, Mathf.RoundToInt(10*depth)));
 
 		for (int i = 0; i < grid_size; i++) {
 			for (int j = 0; j < grid_size; j++) {
@@ -946,9 +946,9 @@ bool sleep_routine_enabled = true;
 
 					if(Random.Range(0,3)>0) {
 						// The upper bound is exclusive, so Robot (5) only appears once round(6 *
-						// progress) reaches 6. At 0 the range returns 0, so the earliest levels
+						// depth) reaches 6. At 0 the range returns 0, so the earliest levels
 						// only get bats.
-						r = Random.Range(0, Mathf.RoundToInt(6*progress_bar));
+						r = Random.Range(0, Mathf.RoundToInt(6*depth));
 					} else {
 						r = s;
 					}
@@ -982,24 +982,24 @@ bool sleep_routine_enabled = true;
 
 	void SpawnAmmoDrops(Vector3 v3) {
 		int total_drops = Random.Range(1,3);
-		string kolour = "";
+		string colour = "";
 
 		for(int i = 0; i < total_drops; i++) {
 			int k = Random.Range(0,5);
 			// Each drop has a 1 in 5 chance of each weapon colour, but only once that weapon is
 			// owned. Every other roll gives Red.
 			if(k==1 && PlayerPrefs.GetInt("force_gun")>0) {
-				kolour = "Blue";
+				colour = "Blue";
 			} else if(k==2 && PlayerPrefs.GetInt("launcher")>0) {
-				kolour = "Yellow";
+				colour = "Yellow";
 			} else if(k==3 && PlayerPrefs.GetInt("soloshot")>0) {
-				kolour = "Purple";
+				colour = "Purple";
 			} else if(k==4 && PlayerPrefs.GetInt("pulse_rifle")>0) {
-				kolour = "Green";
+				colour = "Green";
 			} else {
-				kolour = "Red";
+				colour = "Red";
 			}
-			Instantiate (Resources.Load("Items/Ammo "+kolour), new Vector3(v3.x+Random.Range(-0.6f,0.6f), v3.y+Random.Range(-0.5f,0.7f), v3.z), Quaternion.identity);
+			Instantiate (Resources.Load("Items/Ammo "+colour), new Vector3(v3.x+Random.Range(-0.6f,0.6f), v3.y+Random.Range(-0.5f,0.7f), v3.z), Quaternion.identity);
 		}
 	}
 
@@ -1010,21 +1010,21 @@ bool sleep_routine_enabled = true;
 		// four are collected nothing spawns, but the flag is still set.
 		if(core_dropped==false && Random.Range(0,20)==0) {
 			core_dropped = true;
-			string kolour = "";
+			string colour = "";
 			
 
 			if(PlayerPrefs.GetInt("blue_core")==0) {
-				kolour = "Blue";
+				colour = "Blue";
 			} else if(PlayerPrefs.GetInt("yellow_core")==0) {
-				kolour = "Yellow";
+				colour = "Yellow";
 			} else if(PlayerPrefs.GetInt("purple_core")==0) {
-				kolour = "Purple";
+				colour = "Purple";
 			} else if(PlayerPrefs.GetInt("green_core")==0) {
-				kolour = "Green";
+				colour = "Green";
 			}
 
-			if(kolour!="") {
-				Instantiate (Resources.Load("Items/Core "+kolour), new Vector3(v3.x+Random.Range(-0.5f,0.5f), v3.y+Random.Range(-0.4f,0.6f), v3.z), Quaternion.identity);
+			if(colour!="") {
+				Instantiate (Resources.Load("Items/Core "+colour), new Vector3(v3.x+Random.Range(-0.5f,0.5f), v3.y+Random.Range(-0.4f,0.6f), v3.z), Quaternion.identity);
 			}
 
 		}
@@ -1054,10 +1054,10 @@ bool sleep_routine_enabled = true;
 	void CalcCamLimits() {
 		// The bottom-left screen corner gives the view's half-width and half-height in world
 		// units.
-		Vector3 look_here = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
+		Vector3 bottom_left = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
 
-		y_ortho = transform.position.y-look_here.y;
-		x_ortho = transform.position.x-look_here.x;
+		y_ortho = transform.position.y-bottom_left.y;
+		x_ortho = transform.position.x-bottom_left.x;
 
 		// The view edge stops 0.75 (half a cell) outside the centre of column 0. The right and
 		// bottom limits mirror this across the grid.
@@ -1161,7 +1161,7 @@ bool sleep_routine_enabled = true;
 		SceneManager.LoadScene("loading");
 	}
 	
-	IEnumerator LoadFirstLevel2() {
+	IEnumerator LoadFirstLevelFromPause() {
 		loading = true;
 		player_script.loading = true;
 		// WaitForSeconds uses scaled time, and this is called from the paused menu at time scale
@@ -1214,19 +1214,19 @@ bool sleep_routine_enabled = true;
 	}
 
 	void ContinueTrack() {
-		float this_time = PlayerPrefs.GetFloat("track_time");
+		float track_time = PlayerPrefs.GetFloat("track_time");
 		track_num = PlayerPrefs.GetInt("track_num");
 
 		AudioClip audio_clip = Resources.Load("Music/"+track_num) as AudioClip;
 
 		music_source.clip = audio_clip;
 		music_source.Play();
-		music_source.time = this_time;
+		music_source.time = track_time;
 
 		FadeMusicIn(0.25f);
 
 		// The next track is scheduled for the time left in the resumed clip.
-		music_ienumerator = NewTrackAfter(audio_clip.length - this_time, true);
+		music_ienumerator = NewTrackAfter(audio_clip.length - track_time, true);
 		StartCoroutine(music_ienumerator);
 	}
 
@@ -1291,31 +1291,31 @@ bool sleep_routine_enabled = true;
 	/// gives tier 0 with a 30% chance of 1. 1.2 gives tier 1 with a 20% chance of 2. At exactly 2
 	/// the result is always 2.
 	/// </summary>
-	int ZeroOneTwo {
+	int BlockTier {
 		get {
-			int norm_int = progress_bar_two_int;
+			int norm_int = depth_two_int;
 
-			if(progress_bar_two < 0.5f) {
+			if(depth_two < 0.5f) {
 
-				if(Random.Range (0f,1f) < progress_bar_two) {
+				if(Random.Range (0f,1f) < depth_two) {
 					norm_int = 1;
 				}
 
-			} else if(progress_bar_two < 1 ) {
+			} else if(depth_two < 1 ) {
 
-				if(Random.Range (0f,1f) < 1-progress_bar_two) {
+				if(Random.Range (0f,1f) < 1-depth_two) {
 					norm_int = 0;
 				}
 
-			} else if(progress_bar_two < 1.5f ) {
+			} else if(depth_two < 1.5f ) {
 
-				if(Random.Range (0f,1f) < progress_bar_two-1) {
+				if(Random.Range (0f,1f) < depth_two-1) {
 					norm_int = 2;
 				}
 
 			} else {
 
-				if(Random.Range (0f,1f) < 2-progress_bar_two) {
+				if(Random.Range (0f,1f) < 2-depth_two) {
 					norm_int = 1;
 				}
 
@@ -1616,7 +1616,7 @@ bool sleep_routine_enabled = true;
 		sleep_routine_enabled = true;
 	}
 
-	IEnumerator Sleeparator2(float f) {
+	IEnumerator SleepFor(float f) {
 
 		// Clearing this flag stops Sleep from starting a second freeze while one is running.
 		sleep_routine_enabled = false;
@@ -1650,9 +1650,9 @@ bool sleep_routine_enabled = true;
 		StartCoroutine (LoadFirstLevel());
 	}
 
-	public void FadeTimeFrom(float dela, float speed, float time) {
+	public void FadeTimeFrom(float delay, float speed, float time) {
 		Time.timeScale = speed;
-		iTween.ValueTo(gameObject, iTween.Hash("time", time, "delay", dela, "from", speed, "to", 1, "onupdate", "FadeTime"));
+		iTween.ValueTo(gameObject, iTween.Hash("time", time, "delay", delay, "from", speed, "to", 1, "onupdate", "FadeTime"));
 	}
 
 	void FadeTime(float f) {
@@ -1662,10 +1662,10 @@ bool sleep_routine_enabled = true;
 	float shake_cam_setting;
 	float chromatic_setting;
 
-	public void Vibr8d(float t, float x, float pow2) {
+	public void Vibr8d(float t, float x, float raw_pow) {
 		if (gamepad_connected) {
 
-			float pow = pow2*vibrate_setting;
+			float pow = raw_pow*vibrate_setting;
 				
 				
 				vibrate = t;
@@ -1675,25 +1675,23 @@ bool sleep_routine_enabled = true;
 				float right_grip = (x + 1) / 2;
 				float left_grip = 1 - right_grip;
 
-					float num_r = Mathf.Max(0.3f, 0.3f + left_grip * 0.7f) * pow;
-					float num_l = Mathf.Max(0.3f, 0.3f + right_grip * 0.7f) * pow;
-					GamePad.SetVibration(gamepad_index, num_r,
-					                     num_l);
+					float left_motor = Mathf.Max(0.3f, 0.3f + left_grip * 0.7f) * pow;
+					float right_motor = Mathf.Max(0.3f, 0.3f + right_grip * 0.7f) * pow;
+					GamePad.SetVibration(gamepad_index, left_motor,
+					                     right_motor);
 		}
 	}
 
-	public void Vibr8(float t, float pow2) {
+	public void Vibr8(float t, float raw_pow) {
 		if (gamepad_connected) {
 
-			float pow = pow2*vibrate_setting;
+			float pow = raw_pow*vibrate_setting;
 			
 			
 			vibrate = t;
 			
-			float num_r = pow;
-			float num_l = pow;
-			GamePad.SetVibration(gamepad_index, num_r,
-			                     num_l);
+			GamePad.SetVibration(gamepad_index, pow,
+			                     pow);
 		}
 	}
 
@@ -1720,52 +1718,52 @@ bool sleep_routine_enabled = true;
 	/// Runs each fixed step on counts gathered since the last step, then resets them.
 	/// </summary>
 	void MultiKill() {
-		bool tddt = true;
+		bool no_streak_banner = true;
 		if(kill_streak>prev_kill_streak && kill_streak>0 && time_since_multikill>0.3f) {
 			// Checks from high to low, so the highest multiple of 100 crossed, up to 5000, is
 			// shown. A kill-streak banner suppresses all the others.
 			for (int i = 5000; i >= 100; i -= 100) {
-				if(tddt && kill_streak>=i && prev_kill_streak<i) {
+				if(no_streak_banner && kill_streak>=i && prev_kill_streak<i) {
 					time_since_multikill = 0;
 
-					tddt = false;
-					multi_kill_label1 = "KillStreak";
+					no_streak_banner = false;
+					multi_kill_title = "KillStreak";
 					multi_kill_label = i.ToString();
 
-					StartCoroutine(LCKControls(0.8f));
+					StartCoroutine(ShowBanner(0.8f));
 					i = 100;
 				}
 			}
 		}
-		if(tddt) {
+		if(no_streak_banner) {
 			if(enemies_slain_since_fixed>=multi_kill_t && time_since_multikill>0.3f) {
 				time_since_multikill = 0;
-				multi_kill_label1 = "MultiKill";
+				multi_kill_title = "MultiKill";
 				multi_kill_label = enemies_slain_since_fixed.ToString();
-				StartCoroutine(LCKControls(0.8f));
+				StartCoroutine(ShowBanner(0.8f));
 
 				// The threshold rises to the kill count plus 3 and decays back to 3 at 0.3 per
 				// second. For example, 4 kills set it to 7, which returns to 3 after about 13 s.
 				multi_kill_t = Mathf.Max(multi_kill_t, enemies_slain_since_fixed)+3;
 			} else if(longest_shot>10 && longest_shot>longest_shot_t && time_since_multikill>5.3f) {
 				time_since_multikill = 0;
-				multi_kill_label1 = "LongShot";
+				multi_kill_title = "LongShot";
 				multi_kill_label = longest_shot.ToString("F2");
-				StartCoroutine(LCKControls(0.8f));
+				StartCoroutine(ShowBanner(0.8f));
 				
 				longest_shot_t = longest_shot+2;
 			} else if(gold_collected>50 && gold_collected>gold_collected_t && time_since_multikill>5.3f) {
 				time_since_multikill = 0;
-				multi_kill_label1 = "Bank";
+				multi_kill_title = "Bank";
 				multi_kill_label = gold_collected.ToString();
-				StartCoroutine(LCKControls(0.8f));
+				StartCoroutine(ShowBanner(0.8f));
 				
 				gold_collected_t = gold_collected+20;
 			} else if(destruction>=6 && destruction>destruction_t && time_since_multikill>5.3f) {
 				time_since_multikill = 0;
-				multi_kill_label1 = "Destruction";
+				multi_kill_title = "Destruction";
 				multi_kill_label = destruction.ToString();
-				StartCoroutine(LCKControls(0.8f));
+				StartCoroutine(ShowBanner(0.8f));
 				
 				destruction_t = destruction+4;
 			}
@@ -1793,10 +1791,10 @@ bool sleep_routine_enabled = true;
 
 	}
 
-	IEnumerator LCKControls(float t) {
+	IEnumerator ShowBanner(float t) {
 		multi_kill_source.Play();
 
-		if(multi_kill_label1=="LongShot") {
+		if(multi_kill_title=="LongShot") {
 			longshot_crosshair_pos.position = new Vector3(crosshair_vec3.x, crosshair_vec3.y, -5f);
 			longshot_crosshair_sprite.enabled = true;
 		}
@@ -1844,11 +1842,11 @@ bool sleep_routine_enabled = true;
 	public Transform longshot_crosshair_pos;
 	public SpriteRenderer longshot_crosshair_sprite;
 
-	void GUIOne() {
+	void BannerGUI() {
 		if(multikilling) {
 			// Each label is drawn in black 6 pixels lower first, as a drop shadow.
-			GUI.Box(new Rect(multi_kill_rect.x, multi_kill_rect.y+6, multi_kill_rect.width, multi_kill_rect.height), multi_kill_label1, multikill_style_black);
-			GUI.Box(multi_kill_rect, multi_kill_label1, multikill_style);
+			GUI.Box(new Rect(multi_kill_rect.x, multi_kill_rect.y+6, multi_kill_rect.width, multi_kill_rect.height), multi_kill_title, multikill_style_black);
+			GUI.Box(multi_kill_rect, multi_kill_title, multikill_style);
 			GUI.Box(new Rect(multi_kill_rect.x, multi_kill_rect.y+72, multi_kill_rect.width, multi_kill_rect.height), multi_kill_label, multikill_style_black);
 			GUI.Box(new Rect(multi_kill_rect.x, multi_kill_rect.y+66, multi_kill_rect.width, multi_kill_rect.height), multi_kill_label, multikill_style);
 		}
@@ -1939,7 +1937,7 @@ bool sleep_routine_enabled = true;
 					menu_click_sound.Play();
 					break;
 				case 1:
-					StartCoroutine (LoadFirstLevel2());
+					StartCoroutine (LoadFirstLevelFromPause());
 					menu_click_sound.Play();
 					break;
 				case 2:

@@ -52,9 +52,9 @@ public class PreLoad : MonoBehaviour {
         // This is reset on every launch, unlike the first-launch defaults above.
         PlayerPrefs.SetFloat("track_time", 0f);
 
-        StartCoroutine(Loadout());
+        StartCoroutine(LoadMainMenu());
     }
-    IEnumerator Loadout(){
+    IEnumerator LoadMainMenu(){
         // The menu loads 1.2 seconds after Start. This scene does nothing else.
         yield return new WaitForSeconds(1.2f);
         SceneManager.LoadScene("main_menu");
