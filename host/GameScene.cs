@@ -270,7 +270,7 @@ public static class GameScene {
 		arrow.SetActive(false);
 		p.rotate_aim_go = arrow;
 
-		// Weapons, in Player's index order. All start inactive: WeaponsI turns on the current one after
+		// Weapons, in Player's index order. All start inactive: SelectWeapon turns on the current one after
 		// InitWeapons has set each GunReloadAnim.play_time, which GunReloadAnim reads at its first enable.
 		GameObject weapon = Child(pl, "Weapon", Vector3.zero);
 		p.weapon_transform = weapon.transform;

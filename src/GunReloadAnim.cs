@@ -12,14 +12,14 @@ public class GunReloadAnim : MonoBehaviour {
   IEnumerator routine;
   public PixelRotation pixel_rotation;
 
-  bool intializd;
+  bool initialized;
   /// <summary>
   /// Runs only once, so frame_time is fixed at the first enable; e.g. play_time 0.5 over 5 sprites
   /// gives 0.1 s per frame.
   /// </summary>
   void Init () {
-    if (!intializd) {
-      intializd = true;
+    if (!initialized) {
+      initialized = true;
       anim_length = anim.Length;
       frame_time = play_time / anim_length;
     }

@@ -67,15 +67,15 @@ public class Player : MonoBehaviour {
 	Rect cash_text_black_rect;
 	Rect ammo_text_rect;
 	Rect ammo_text_black_rect;
-	Rect ammo_text_rect2;
-	Rect ammo_text_black_rect2;
+	Rect max_ammo_text_rect;
+	Rect max_ammo_text_black_rect;
 	Rect black_hud_rect;
 	Rect level_num_rect;
 	Rect level_num_black_rect;
 	GUIStyle hud_style;
 	GUIStyle hud_black_style;
-	GUIStyle hud_style2;
-	GUIStyle hud_black_style2;
+	GUIStyle hud_small_style;
+	GUIStyle hud_small_black_style;
 	GUIStyle level_num_style;
 	GUIStyle level_num_black_style;
 	int level_num;
@@ -215,7 +215,7 @@ public class Player : MonoBehaviour {
 		cam_script = Camera.main.GetComponent<MainCam>();
 		weapon_rotate_script = GetComponentInChildren<PixelRotation>();	
 		// A gamepad setting shows the aim indicator and hides the mouse cursor.
-		gamepad_connected = (PlayerPrefs.GetInt("gamepad") == 1) ? true : false;
+		gamepad_connected = PlayerPrefs.GetInt("gamepad") == 1;
 		if(gamepad_connected){
 			rotate_aim_go.SetActive(true);
 			Cursor.visible = false;
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour {
 		smithy_sprite_go = smithy_sprite_transform.gameObject;
 		smithy_sprite = smithy_sprite_go.GetComponent<SpriteRenderer>();
 
-		// Matches the HUD colour to the blaster until WeaponsI sets the saved weapon.
+		// Matches the HUD colour to the blaster until SelectWeapon sets the saved weapon.
 		ammo_2d = ammo_red_2d;
 		ammo_2d_border = ammo_red_2d_border;
 
@@ -276,7 +276,7 @@ public class Player : MonoBehaviour {
 
 	void OnGUI () {
 		GUI.skin = main_font;
-		GUIOne();
+		HudGUI();
 	}
 
 	void FixedUpdate () {
@@ -512,7 +512,7 @@ public class Player : MonoBehaviour {
 		pulse_rifle_reload = pulse_rifle_reload_time;
 		pulse_rifle_anim.play_time = pulse_rifle_reload_time;
 
-		WeaponsI(PlayerPrefs.GetInt("current_weapon_i"));
+		SelectWeapon(PlayerPrefs.GetInt("current_weapon_i"));
 	}
 
 	void WeaponUpdate () {
@@ -539,7 +539,7 @@ public class Player : MonoBehaviour {
 	/// The fraction of the current weapon's cooldown that has elapsed: 0 right after a shot, 1 when
 	/// ready. For example, a launcher with 0.2 s left of 0.8 s gives 0.75.
 	/// </summary>
-	float weapon_cd_sec {
+	float weapon_cd_progress {
 		get{
 			float cd = 0f;
 			switch (weapon){
@@ -606,7 +606,7 @@ public class Player : MonoBehaviour {
 			}
 			else{			
 				weapon_switch_source.Play();
-				WeaponsI(weapon_i);
+				SelectWeapon(weapon_i);
 			}
 		}
 	}
@@ -632,8 +632,8 @@ public class Player : MonoBehaviour {
 	/// weapons_* arrays must use that order. The new weapon's reload is reset, so switching cannot
 	/// skip a cooldown.
 	/// </summary>
-	void WeaponsI (int weapon_ii) {
-		weapon_i = weapon_ii;
+	void SelectWeapon (int index) {
+		weapon_i = index;
 		for(int i = 0; i < weapons_go.Length; i ++){
 			weapons_go[i].SetActive(false);
 		}
@@ -858,7 +858,7 @@ public class Player : MonoBehaviour {
 		}
 	}
 
-	void GUIOne () {
+	void HudGUI () {
 		GUI.DrawTexture(black_hud_rect, black_hud_2d);
 		GUI.DrawTexture(hp_2d_rect, hp_2d);
 		GUI.DrawTexture(cash_2d_rect, cash_2d);
@@ -866,7 +866,7 @@ public class Player : MonoBehaviour {
 		GUI.DrawTexture(ammo_2d_rect, ammo_2d_border);
 		// The group clips the full ammo texture to the elapsed cooldown. For example, 60 px × 0.75
 		// gives 45 px.
-		GUI.BeginGroup(new Rect(ammo_2d_rect.x, ammo_2d_rect.y, Mathf.RoundToInt(ammo_2d_rect.width * weapon_cd_sec), ammo_2d_rect.height));
+		GUI.BeginGroup(new Rect(ammo_2d_rect.x, ammo_2d_rect.y, Mathf.RoundToInt(ammo_2d_rect.width * weapon_cd_progress), ammo_2d_rect.height));
 		GUI.DrawTexture(new Rect(0, 0, ammo_2d_rect.width, ammo_2d_rect.height), ammo_2d);
 		GUI.EndGroup();
 
@@ -908,16 +908,16 @@ public class Player : MonoBehaviour {
 		// Shifts the "/max" label left by 34 or 16 px for one- or two-digit counts, so it sits
 		// beside the number.
 		if(clip_ammo < 10){
-			GUI.Box(new Rect(ammo_text_black_rect2.x - 34, ammo_text_black_rect2.y, ammo_text_black_rect2.width, ammo_text_black_rect2.height), "/" + max_ammo, hud_black_style2);
-			GUI.Box(new Rect(ammo_text_rect2.x - 34, ammo_text_rect2.y, ammo_text_rect2.width, ammo_text_rect2.height), "/" + max_ammo, hud_style2);
+			GUI.Box(new Rect(max_ammo_text_black_rect.x - 34, max_ammo_text_black_rect.y, max_ammo_text_black_rect.width, max_ammo_text_black_rect.height), "/" + max_ammo, hud_small_black_style);
+			GUI.Box(new Rect(max_ammo_text_rect.x - 34, max_ammo_text_rect.y, max_ammo_text_rect.width, max_ammo_text_rect.height), "/" + max_ammo, hud_small_style);
 		}
 		else if (clip_ammo < 100){
-			GUI.Box(new Rect(ammo_text_black_rect2.x - 16, ammo_text_black_rect2.y, ammo_text_black_rect2.width, ammo_text_black_rect2.height), "/" + max_ammo, hud_black_style2);
-			GUI.Box(new Rect(ammo_text_rect2.x - 16, ammo_text_rect2.y, ammo_text_rect2.width, ammo_text_rect2.height), "/" + max_ammo, hud_style2);
+			GUI.Box(new Rect(max_ammo_text_black_rect.x - 16, max_ammo_text_black_rect.y, max_ammo_text_black_rect.width, max_ammo_text_black_rect.height), "/" + max_ammo, hud_small_black_style);
+			GUI.Box(new Rect(max_ammo_text_rect.x - 16, max_ammo_text_rect.y, max_ammo_text_rect.width, max_ammo_text_rect.height), "/" + max_ammo, hud_small_style);
 		}
 		else{
-			GUI.Box(ammo_text_black_rect2, "/" + max_ammo, hud_black_style2);
-			GUI.Box(ammo_text_rect2, "/" + max_ammo, hud_style2);
+			GUI.Box(max_ammo_text_black_rect, "/" + max_ammo, hud_small_black_style);
+			GUI.Box(max_ammo_text_rect, "/" + max_ammo, hud_small_style);
 		}
 
 		if(level_num_fade > 0){
@@ -966,9 +966,9 @@ public class Player : MonoBehaviour {
 		ammo_2d_rect = new Rect(278, 5, 60, 64);
 		cash_2d_rect = new Rect(460, 8, 32, 32);
 		ammo_text_rect = new Rect(348, 4, 32, 32);
-		ammo_text_rect2 = new Rect(400, 10, 32, 32);
+		max_ammo_text_rect = new Rect(400, 10, 32, 32);
 		ammo_text_black_rect = new Rect(348, 6, 32, 32);
-		ammo_text_black_rect2 = new Rect(400, 12, 32, 32);
+		max_ammo_text_black_rect = new Rect(400, 12, 32, 32);
 		cash_text_rect = new Rect(504, 4, 32, 32);
 		cash_text_black_rect = new Rect(504, 6, 32, 32);
 
@@ -987,14 +987,14 @@ public class Player : MonoBehaviour {
 		hud_black_style.fontSize = 38;
 		hud_black_style.normal.textColor = new Color(0, 0, 0, 1);
 		hud_black_style.alignment = TextAnchor.UpperLeft;
-		hud_style2 = new GUIStyle();
-		hud_style2.fontSize = 18;
-		hud_style2.normal.textColor = new Color(1, 1, 1, 1);
-		hud_style2.alignment = TextAnchor.UpperLeft;
-		hud_black_style2 = new GUIStyle();
-		hud_black_style2.fontSize = 18;
-		hud_black_style2.normal.textColor = new Color(0, 0, 0, 1);
-		hud_black_style2.alignment = TextAnchor.UpperLeft;
+		hud_small_style = new GUIStyle();
+		hud_small_style.fontSize = 18;
+		hud_small_style.normal.textColor = new Color(1, 1, 1, 1);
+		hud_small_style.alignment = TextAnchor.UpperLeft;
+		hud_small_black_style = new GUIStyle();
+		hud_small_black_style.fontSize = 18;
+		hud_small_black_style.normal.textColor = new Color(0, 0, 0, 1);
+		hud_small_black_style.alignment = TextAnchor.UpperLeft;
 		level_num_style = new GUIStyle();
 		level_num_style.fontSize = 48;
 		level_num_style.normal.textColor = new Color(1, 1, 1, 1);
@@ -1318,8 +1318,7 @@ public class Player : MonoBehaviour {
 
 	Vector2 DegToVec (float deg) {
 		float rad = deg * Mathf.Deg2Rad;
-		Vector2 return_vec = new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));
-		return return_vec;
+		return new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));
 	}
 
 	/// <summary>

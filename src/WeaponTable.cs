@@ -257,10 +257,10 @@ public class WeaponTable : MonoBehaviour {
 		// Price scales with the next level, e.g. launcher at level 1 costs 6000 * 2 = 12000.
 		price_i = prices[focus] * (level_i + 1);
 		price_text = price_i.ToString ();
-		int placeholder = price_text.Length;
+		int digit_count = price_text.Length;
 		// Puts a space before the last three digits only, e.g. 12000 becomes "12 000". This needs
 		// at least three digits, which every price here has.
-		price_text = price_text.Substring (0, placeholder-3) + " " + price_text.Substring (placeholder-3, 3);;
+		price_text = price_text.Substring (0, digit_count-3) + " " + price_text.Substring (digit_count-3, 3);
 
 	}
 
