@@ -178,7 +178,7 @@ public class Bat : MonoBehaviour {
 			DetectPlayer ();
 		} else if (spotted) {
 			MoveToLastTarget ();
-		} else if (roam_shot) {
+		} else if (in_roam_dist) {
 			Roam();
 		}
 
@@ -201,7 +201,7 @@ public class Bat : MonoBehaviour {
 	/// True only while the player is within roam_dist; farther bats that have not spotted anyone
 	/// stay still.
 	/// </summary>
-	private bool roam_shot {
+	private bool in_roam_dist {
 		get {
 			if (dist < roam_dist) {
 				return true;
@@ -255,17 +255,17 @@ public class Bat : MonoBehaviour {
 		} else {
 			random_due -= 1f;
 		}
-		int test = last_dir % 45;
-		float mod = (float)test / 45.0f;
+		int rem = last_dir % 45;
+		float frac = rem / 45.0f;
 		// i picks at random which side the obstacle search tries first.
 		int i = 1;
 		if (Random.Range (0, 2) == 0) {
 			i = -1;
 		}
-		if (mod < 0.5f) {
-			last_dir -= test;
+		if (frac < 0.5f) {
+			last_dir -= rem;
 		} else {
-			last_dir += 45 - test;
+			last_dir += 45 - rem;
 		}
 		last_dir_v2 = DegToVec (last_dir);
 		// Turns add up, so with i = 1 the tried headings are 0, +45, -45, +90, -90, +135, -135 and
@@ -342,13 +342,11 @@ public class Bat : MonoBehaviour {
 	}
 
 	private void Move(Vector2 vel) {
-		Vector2 trying_velocity = vel;
-		rigidbody_2d.velocity = trying_velocity;
+		rigidbody_2d.velocity = vel;
 	}
 
 	private void MoveRoam(Vector2 vel) {
-		Vector2 trying_velocity = vel;
-		rigidbody_2d.velocity = trying_velocity;
+		rigidbody_2d.velocity = vel;
 	}
 
 	/// <summary>

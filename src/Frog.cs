@@ -110,13 +110,13 @@ public class Frog : MonoBehaviour {
 		}
 	}
 	private void Attack(){
-		StartCoroutine(AttackNumerator());
+		StartCoroutine(AttackRoutine());
 	}
 	/// <summary>
 	/// dead is checked after each wait, so dying during the windup cancels the volley. atk_sprites
 	/// needs at least 3 entries.
 	/// </summary>
-	private IEnumerator AttackNumerator(){
+	private IEnumerator AttackRoutine(){
 		if(!dead){
 			yield return new WaitForSeconds(0.1f); 
 			if(!dead){
@@ -154,8 +154,7 @@ public class Frog : MonoBehaviour {
 		}}
 	private Vector2 DegToVec(float deg){
 		float rad = deg * Mathf.Deg2Rad;
-		Vector2 v2 = new Vector2(Mathf.Cos(rad),Mathf.Sin(rad));
-		return v2;
+		return new Vector2(Mathf.Cos(rad),Mathf.Sin(rad));
 	}
 	/// <summary>
 	/// Frames advance only within roam_dist, but the timer keeps rescheduling itself.

@@ -111,8 +111,8 @@ public class Rat : MonoBehaviour {
             // The blood tint fades from 1 to 0 over 0.2 s. The green and blue channels are 1 -
             // blood, so the sprite goes from red back to white.
             blood = Mathf.Max(0f, blood - Time.deltaTime / 0.2f);
-            float m_color = 1 - blood;
-            sprite_renderer.color = new Color(1f, m_color, m_color);
+            float bc = 1 - blood;
+            sprite_renderer.color = new Color(1f, bc, bc);
         }
 
         atk_cd = Mathf.Max(0f, atk_cd - Time.deltaTime);
@@ -183,7 +183,7 @@ public class Rat : MonoBehaviour {
         {
             MoveToLastTarget();
         }
-        else if (roam_shot)
+        else if (in_roam_dist)
         {
             Roam();
         }
@@ -207,7 +207,7 @@ public class Rat : MonoBehaviour {
         }
     }
 
-    bool roam_shot{
+    bool in_roam_dist{
         get{
             return dist < roam_dist;
         }
@@ -238,11 +238,11 @@ public class Rat : MonoBehaviour {
         }
     }
     void Roam() {
-        if (roam_shot) {
-            Roam2();
+        if (in_roam_dist) {
+            RoamStep();
         }
     }
-    void Roam2() {
+    void RoamStep() {
         if (random_due == 0)
         {
             // A random turn of ±45 or ±90 degrees happens every 80 to 299 physics steps.
@@ -272,21 +272,21 @@ public class Rat : MonoBehaviour {
             random_due--;
         }
 
-        int q = last_dir % 45;
-        float rat = q / 45f;
+        int rem = last_dir % 45;
+        float frac = rem / 45f;
         // The side that obstacle probing tries first is picked at random on each step.
         int i = 1;
         if (Random.Range(0, 2) == 0)
         {
             i = -1;
         }
-        if (rat < 0.5f)
+        if (frac < 0.5f)
         {
-            last_dir -= q;
+            last_dir -= rem;
         }
         else
         {
-            last_dir += 45 - q;
+            last_dir += 45 - rem;
         }
         last_dir_v2 = DegToVec(last_dir);
         // The loop probes headings turn_dist ahead. The cumulative offsets are +45, -45, +90, -90,
@@ -341,8 +341,8 @@ public class Rat : MonoBehaviour {
     void MoveToTarget() {
         // The rat stops range (0.5) short of the player's feet and bites once it is within one
         // step of that point.
-        float dist2 = dist - range;
-        if (dist2 > dist_per_step)
+        float to_next_stop = dist - range;
+        if (to_next_stop > dist_per_step)
         {
             Move(dir_v2 * move_speed);
         }
@@ -375,18 +375,16 @@ public class Rat : MonoBehaviour {
     
     void Move(Vector2 vel)
     {
-        Vector2 new_vel = vel;
-        rigidbody_2d.velocity = new_vel;
+        rigidbody_2d.velocity = vel;
     }
     void MoveRoam(Vector2 vel)
     {
-        Vector2 new_vel = vel;
-        rigidbody_2d.velocity = new_vel;
+        rigidbody_2d.velocity = vel;
     }
     Vector2 DegToVec(float deg)
     {
-        float num = deg * Mathf.Deg2Rad;
-        return new Vector2(Mathf.Cos(num), Mathf.Sin(num));
+        float deg_rad = deg * Mathf.Deg2Rad;
+        return new Vector2(Mathf.Cos(deg_rad), Mathf.Sin(deg_rad));
     }
 
     void Animate() {

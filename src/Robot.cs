@@ -66,8 +66,8 @@ public class Robot : MonoBehaviour {
 			// Tint fades from full red to white over 0.2 s. For example, blood 0.5 gives the color
 			// (1, 0.5, 0.5).
 			blood = Mathf.Max(0f, blood - UnityEngine.Time.deltaTime/0.2f);
-			float r = 1f - blood;
-			sprite_renderer.color = new Color(1f, r, r);
+			float inv_blood = 1f - blood;
+			sprite_renderer.color = new Color(1f, inv_blood, inv_blood);
 		}
 		// While alive, any non-move animation reverts to move. After death hp stays 0, so the
 		// death animation keeps playing.
@@ -116,12 +116,12 @@ public class Robot : MonoBehaviour {
 	}
 
 	private void Attack() {
-		StartCoroutine(AttackNumerator());
+		StartCoroutine(AttackRoutine());
 	}
 	/// <summary>
 	/// The wind-up lasts 0.3 s. Each step rechecks dead because the robot can die mid-wait.
 	/// </summary>
-	private IEnumerator AttackNumerator() {
+	private IEnumerator AttackRoutine() {
 		if (!dead) {
 			yield return new WaitForSeconds(0.1f);
 			if (!dead) {
@@ -157,7 +157,7 @@ public class Robot : MonoBehaviour {
 	}
 
 	private Vector2 DegToVec(float deg) {
-		float ang = deg*(Mathf.PI/180);
+		float ang = deg*Mathf.Deg2Rad;
 		return new Vector2(Mathf.Cos(ang), Mathf.Sin(ang));
 	}
 
