@@ -6,9 +6,9 @@ public class Blood : MonoBehaviour {
 	/// Each activation restarts the 0.5 s timer that deactivates the object.
 	/// </summary>
 	void OnEnable() {
-		StartCoroutine (Dable ());
+		StartCoroutine (DisableAfterDelay ());
 	}
-	IEnumerator Dable() {
+	IEnumerator DisableAfterDelay() {
 		yield return new WaitForSeconds (0.5f);
 		gameObject.SetActive (false);
 	}

@@ -29,12 +29,12 @@ public class Chest : MonoBehaviour {
 		ps_burst_go.SetActive (true);
 		sr.sprite = crack_sprite;
 		// 5 to 9 gold (max left out) and the same number of diamonds.
-		int i = Random.Range (5, 10);
-		for (int j = 0; j < i; j++) {
+		int drop_amount = Random.Range (5, 10);
+		for (int j = 0; j < drop_amount; j++) {
 			// Drops come 0.05 s apart, diamonds 0.025 s after each gold so the two alternate.
 			StartCoroutine (GoldAfter (j * 0.05f));
 		}
-		for (int k = 0; k < i; k++) {
+		for (int k = 0; k < drop_amount; k++) {
 			StartCoroutine (DiamondAfter (k * 0.05f));
 		}
 	}

@@ -16,13 +16,13 @@ public class LaserBullet : MonoBehaviour {
   float damage = 1f;
   float force = 0.6f;
   /// <summary>
-  /// Any trigger not matched below still stops the shot through Dable.
+  /// Any trigger not matched below still stops the shot through Splode.
   /// </summary>
   void OnTriggerEnter2D (Collider2D coll) {
     // Only the first enemy component found is hit. Knockback scales force 0.6: bats 12, rats 6,
     // eyes 8.4, frogs 2.4, robots 1.8, plants none.
     if (coll.tag == "Enemy") {
-      Dable();
+      Splode();
       Bat bat_script = coll.GetComponent<Bat>();
       if (bat_script != null) {
         bat_script.DamageHP(damage);
@@ -67,33 +67,33 @@ public class LaserBullet : MonoBehaviour {
       // flies on.
       Mole mole_script = coll.gameObject.transform.parent.GetComponent<Mole>();
       if (mole_script != null && mole_script.ready && !mole_script.death) {
-        Dable();
+        Splode();
         mole_script.DamageHP(damage, transform.position);
       }
     } else if (coll.tag == "Mole Hand") {
       // Hand colliders are two levels below the Mole.
       Mole mole_script = coll.gameObject.transform.parent.transform.parent.GetComponent<Mole>();
       if (mole_script != null && mole_script.ready && !mole_script.death) {
-        Dable();
+        Splode();
         mole_script.DamageHP(damage, transform.position);
       }
     } else if (coll.tag == "Block") {
-      Dable();
+      Splode();
       coll.GetComponent<Block>().Damage(damage);
     } else if (coll.tag == "Chest") {
-      Dable();
+      Splode();
       coll.GetComponent<Chest>().Damage();
     } else if (coll.tag == "Stalag") {
-      Dable();
+      Splode();
       coll.GetComponent<Stalagmite>().Damage();
     } else
-      Dable();
+      Splode();
   }
 
   /// <summary>
   /// Disabling the collider keeps a shot from registering a second hit while it lingers.
   /// </summary>
-  void Dable () {
+  void Splode () {
     ParticleSystemE.SetEmissionRate(ps, 0);
     blaster_collision_source.Play();
     rig_2d.velocity = Vector2.zero;
@@ -102,14 +102,14 @@ public class LaserBullet : MonoBehaviour {
     sr.sprite = splode_sprite;
     pr._originalSprite = splode_sprite;
     lit.enabled = false;
-    StartCoroutine(DisAfter());
+    StartCoroutine(DisableAfter());
   }
 
   /// <summary>
   /// The impact sprite shows for about 0.034 s. The object stays active 2 s longer so the collision
   /// sound is not cut off by deactivation.
   /// </summary>
-  IEnumerator DisAfter () {
+  IEnumerator DisableAfter () {
     yield return new WaitForSeconds(0.034f);
     sr.enabled = false;
     yield return new WaitForSeconds(2);
@@ -117,7 +117,7 @@ public class LaserBullet : MonoBehaviour {
   }
 
   /// <summary>
-  /// Undoes everything Dable changed, so the object can be enabled again as a fresh shot.
+  /// Undoes everything Splode changed, so the object can be enabled again as a fresh shot.
   /// </summary>
   void OnDisable () {
     coll_2d.enabled = true;

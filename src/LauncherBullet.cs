@@ -24,7 +24,7 @@ public class LauncherBullet : MonoBehaviour {
   int frame;
   int wait_frames_i = 2;
   int wait_frames;
-  Transform player_pos;
+  Transform player_transform;
   MainCam cam_script;
   bool delayed_splosion;
   /// <summary>
@@ -52,7 +52,7 @@ public class LauncherBullet : MonoBehaviour {
     }
     anim_renderer.sprite = anim_sprites[0];
     cam_script = Camera.main.GetComponent<MainCam>();
-    player_pos = GameObject.Find("Player").transform;
+    player_transform = GameObject.Find("Player").transform;
   }
 
   void FixedUpdate () {
@@ -84,7 +84,7 @@ public class LauncherBullet : MonoBehaviour {
       splosion_source.pitch = Random.Range(0.9f,1.1f);
       splosion_source.Play();
 
-      float dist = Vector2.Distance((Vector2) transform.position, (Vector2) player_pos.position);
+      float dist = Vector2.Distance(transform.position, player_transform.position);
       // Full bloom of 2 within 5 units, then 2/(dist-4): 1 at 6 units, 0.5 at 8.
       if (dist<=5)
         cam_script.BloomOn(2f);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A bullet that is deactivated rather than destroyed after a hit. OnDisable undoes what Dable
+/// A bullet that is deactivated rather than destroyed after a hit. OnDisable undoes what Splode
 /// changed so the object can be reused.
 /// </summary>
 public class SoloshotBullet : MonoBehaviour
@@ -35,7 +35,7 @@ public class SoloshotBullet : MonoBehaviour
         {
             // Stopped before the script lookups, so an Enemy with none of the listed scripts still
             // absorbs the bullet.
-            Dable();
+            Splode();
 
             // Knockback differs by type: Bat 2.4*20 = 48, Rat 24, OneEye 33.6, Frog 9.6, Robot
             // 7.2. ExplodingPlant gets no push.
@@ -59,21 +59,21 @@ public class SoloshotBullet : MonoBehaviour
                 return;
             }
 
-            OneEye oneE = coll.GetComponent<OneEye>();
+            OneEye eyeE = coll.GetComponent<OneEye>();
 
-            if (oneE != null)
+            if (eyeE != null)
             {
-                oneE.DamageHP(damage);
-                oneE.PushBack(vel_dir, force * 14f);
+                eyeE.DamageHP(damage);
+                eyeE.PushBack(vel_dir, force * 14f);
 
                 return;
             }
 
-            ExplodingPlant exE = coll.GetComponent<ExplodingPlant>();
+            ExplodingPlant plantE = coll.GetComponent<ExplodingPlant>();
 
-            if (exE != null)
+            if (plantE != null)
             {
-                exE.DamageHP(damage);
+                plantE.DamageHP(damage);
 
                 return;
             }
@@ -111,7 +111,7 @@ public class SoloshotBullet : MonoBehaviour
             {
                 if (mo.ready && !mo.death)
                 {
-                    Dable();
+                    Splode();
                     mo.DamageHP(damage, transform.position);
                 }
             }
@@ -127,7 +127,7 @@ public class SoloshotBullet : MonoBehaviour
             {
                 if (mo.ready && !mo.death)
                 {
-                    Dable();
+                    Splode();
                     mo.DamageHP(damage, transform.position);
                 }
             }
@@ -137,7 +137,7 @@ public class SoloshotBullet : MonoBehaviour
 
         if (tag == "Block")
         {
-            Dable();
+            Splode();
             // Blocks take two thirds of the damage: 3 * 2/3 = 2.
             coll.GetComponent<Block>().Damage(damage * (2f / 3f));
 
@@ -146,7 +146,7 @@ public class SoloshotBullet : MonoBehaviour
 
         if (tag == "Chest")
         {
-            Dable();
+            Splode();
             coll.GetComponent<Chest>().Damage();
 
             return;
@@ -154,7 +154,7 @@ public class SoloshotBullet : MonoBehaviour
 
         if (tag == "Stalag")
         {
-            Dable();
+            Splode();
             coll.GetComponent<Stalagmite>().Damage();
 
             return;
@@ -162,7 +162,7 @@ public class SoloshotBullet : MonoBehaviour
 
         else
         {
-            Dable();
+            Splode();
         }
     }
 
@@ -170,7 +170,7 @@ public class SoloshotBullet : MonoBehaviour
     /// Turns the bullet into its impact sprite. The collider is disabled so no second trigger fires
     /// during the 0.02 s before deactivation, and z = -1 draws the splash in front.
     /// </summary>
-    void Dable()
+    void Splode()
     {
         hit_source.Play();
 
@@ -184,10 +184,10 @@ public class SoloshotBullet : MonoBehaviour
         // Set on both sr and pr so the two stay on the same sprite.
         pr._originalSprite = splode_sprite;
 
-        StartCoroutine(DisAfter());
+        StartCoroutine(DisableAfter());
     }
 
-    IEnumerator DisAfter()
+    IEnumerator DisableAfter()
     {
         yield return new WaitForSeconds(0.02f);
 
